@@ -172,7 +172,7 @@ public partial class Dropdown<T> : InputComponentBase<T>, IAsyncDisposable
     /// Variante di stile del trigger button.
     /// </summary>
     [Parameter]
-    public Variant Variant { get; set; } = Variant.Default;
+    public Variant Variant { get; set; } = Variant.Solid;
 
     /// <summary>
     /// Dimensione del trigger button.

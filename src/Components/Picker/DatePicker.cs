@@ -466,10 +466,16 @@ public class DatePicker<TValue> : PickerBase<TValue>
         _inputText = e.Value?.ToString() ?? string.Empty;
     }
 
+    protected override async Task HandleInputBlurAsync(FocusEventArgs args)
+    {
+        await CommitInputTextAsync();
+        await base.HandleInputBlurAsync(args);
+    }
+
     /// <summary>
     /// Gestisce il blur dell'input (quando l'utente perde il focus).
     /// </summary>
-    protected async Task HandleInputBlurAsync()
+    protected async Task CommitInputTextAsync()
     {
         // For non-nullable TValue, an empty input leaves the stored value unchanged. The text
         // stays empty until the next sync.

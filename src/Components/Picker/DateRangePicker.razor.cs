@@ -320,10 +320,16 @@ public class DateRangePicker : RangePickerBase<DateTime>
         _inputText = e.Value?.ToString() ?? string.Empty;
     }
 
+    protected override async Task HandleInputBlurAsync(FocusEventArgs args)
+    {
+        await CommitInputTextAsync();
+        await base.HandleInputBlurAsync(args);
+    }
+
     /// <summary>
     /// Handles blur event to parse and apply the typed text.
     /// </summary>
-    protected async Task HandleInputBlurAsync()
+    protected async Task CommitInputTextAsync()
     {
         // Blank or whitespace-only text on blur clears both ends of the range; CurrentMode is left
         // as it was.

@@ -1,6 +1,7 @@
 using System.Globalization;
 using RalvoVio.UI.Components.Form;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 
 namespace RalvoVio.UI.Components.Picker;
 
@@ -420,11 +421,17 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
         _inputText = e.Value?.ToString() ?? string.Empty;
     }
 
+    protected override async Task HandleInputBlurAsync(FocusEventArgs args)
+    {
+        await CommitInputTextAsync();
+        await base.HandleInputBlurAsync(args);
+    }
+
     /// <summary>
     /// Typed text is committed on blur, not on each keystroke. After a successful parse, the
     /// calendar and lists are realigned to the new value.
     /// </summary>
-    protected async Task HandleInputBlurAsync()
+    protected async Task CommitInputTextAsync()
     {
         if (string.IsNullOrWhiteSpace(_inputText))
         {

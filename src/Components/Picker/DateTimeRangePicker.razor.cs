@@ -1,7 +1,6 @@
 using RalvoVio.UI.Components;
 using RalvoVio.UI.Components.Form;
 using RalvoVio.UI.Enums;
-using RalvoVio.UI.Models;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using System;
@@ -413,7 +412,13 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
         _inputText = e.Value?.ToString() ?? string.Empty;
     }
 
-    protected async Task HandleInputBlurAsync()
+    protected override async Task HandleInputBlurAsync(FocusEventArgs args)
+    {
+        await CommitInputTextAsync();
+        await base.HandleInputBlurAsync(args);
+    }
+
+    protected async Task CommitInputTextAsync()
     {
         // Blank text clears both ends of the range.
         if (string.IsNullOrWhiteSpace(_inputText))

@@ -13,7 +13,6 @@ using System.Linq.Expressions;
 using RalvoVio.UI.Components.Form;
 using RalvoVio.UI.Components.Icon;
 using RalvoVio.UI.Components.Picker;
-using RalvoVio.UI.Components.Transition;
 using FluentValidation;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
