@@ -39,7 +39,7 @@ public static class IconHelper
         { IconName.Check, "ti-check" },
         { IconName.Edit, "ti-edit" },
         { IconName.Trash, "ti-trash" },
-        { IconName.Save, "ti-save" },
+        { IconName.Save, "ti-device-floppy" },
         { IconName.Download, "ti-download" },
         { IconName.Upload, "ti-upload" },
         { IconName.Copy, "ti-copy" },
@@ -56,8 +56,8 @@ public static class IconHelper
         { IconName.UserCircle, "ti-user-circle" },
         { IconName.DotsVertical, "ti-dots-vertical" },
         { IconName.Dots, "ti-dots" },
-        { IconName.MoreVertical, "ti-more-vertical" },
-        { IconName.MoreHorizontal, "ti-more-horizontal" },
+        { IconName.MoreVertical, "ti-dots-vertical" },
+        { IconName.MoreHorizontal, "ti-dots" },
         { IconName.GripVertical, "ti-grip-vertical" },
         { IconName.GripHorizontal, "ti-grip-horizontal" },
 
@@ -97,8 +97,8 @@ public static class IconHelper
         { IconName.InfoCircle, "ti-info-circle" },
         { IconName.AlertCircle, "ti-alert-circle" },
         { IconName.AlertTriangle, "ti-alert-triangle" },
-        { IconName.CheckCircle, "ti-check-circle" },
-        { IconName.XCircle, "ti-x-circle" },
+        { IconName.CheckCircle, "ti-circle-check" },
+        { IconName.XCircle, "ti-circle-x" },
         { IconName.HelpCircle, "ti-help-circle" },
         { IconName.ExclamationCircle, "ti-exclamation-circle" },
 
@@ -151,7 +151,7 @@ public static class IconHelper
         { IconName.LayoutGrid, "ti-layout-grid" },
         { IconName.LayoutList, "ti-layout-list" },
         { IconName.Columns, "ti-columns" },
-        { IconName.Rows, "ti-rows" },
+        { IconName.Rows, "ti-layout-rows" },
 
         // Power
         { IconName.Power, "ti-power" },

@@ -26,6 +26,11 @@ public class Accordion : Base.ComponentBase
 
     private bool _isFirstRender = true;
 
+    /// <summary>
+    /// The SelectedIndex last applied; the parameter is followed only when its value changes.
+    /// </summary>
+    private int? _syncedIndex;
+
     private static Dictionary<Size, string> PaddingClasses => CommonStyles.PaddingClasses;
 
     private static Dictionary<Size, string> GapClasses = new()
@@ -204,6 +209,12 @@ public class Accordion : Base.ComponentBase
 
     private void SyncSelectedIndex()
     {
+        // An unchanged index leaves the open items alone, so clicks and IsOpenInitially survive
+        // a parent re-render.
+        if (SelectedIndex == _syncedIndex)
+            return;
+        _syncedIndex = SelectedIndex;
+
         // Sync from parameter to internal state
         if (SelectedIndex.HasValue && SelectedIndex.Value >= 0 && SelectedIndex.Value < _registeredItems.Count)
         {

@@ -26,7 +26,7 @@ namespace RalvoVio.UI.Components.Card
             [Shadow.Md] = "shadow-md dark:shadow-neutral-900",
             [Shadow.Lg] = "shadow-lg dark:shadow-neutral-900",
             [Shadow.Xl] = "shadow-xl dark:shadow-neutral-900",
-            [Shadow.Xxl] = "shadow-xxl dark:shadow-neutral-900"
+            [Shadow.Xxl] = "shadow-2xl dark:shadow-neutral-900"
         };
 
         /// <summary>
@@ -154,7 +154,7 @@ namespace RalvoVio.UI.Components.Card
                     .AddClass("border border-neutral-200 dark:border-neutral-700", Bordered)
 
                     // Hoverable
-                    .AddClass("hover:shadow-lg hover:scale-1.5", Hoverable);
+                    .AddClass("hover:shadow-lg hover:scale-105", Hoverable);
 
                 // Rounded corners
                 switch (Rounded)
@@ -221,10 +221,10 @@ namespace RalvoVio.UI.Components.Card
         {
             get
             {
-                // The footer reuses the header's bottom border and bold text, not a top border.
+                // A top border separates the footer from the body, as in CardFooter.
                 return new CssBuilder()
-                    .AddClass("border-b border-neutral-200 dark:border-neutral-700")
-                    .AddClass("font-semibold text-neutral-900 dark:text-neutral-100")
+                    .AddClass("border-t border-neutral-200 dark:border-neutral-700")
+                    .AddClass("text-neutral-600 dark:text-neutral-400 text-sm")
                     .AddClass(PaddingClasses.GetValueOrDefault(Padding))
                     .AddClass(FooterClass)
                     .Build();

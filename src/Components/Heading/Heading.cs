@@ -91,6 +91,16 @@ public class Heading : RalvoVio.UI.Components.Base.ComponentBase
             ["class"] = cssBuilder.Build()
         };
 
+        if (!string.IsNullOrWhiteSpace(Id))
+        {
+            attributes["id"] = Id;
+        }
+
+        foreach (var (key, value) in BuildAriaAttributes())
+        {
+            attributes[key] = value;
+        }
+
         // This merge runs after "class" has been set, so a "class" entry in AdditionalAttributes
         // replaces the built class list, including the Class parameter. Any other key overwrites
         // an earlier entry, so the last value wins.

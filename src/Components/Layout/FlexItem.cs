@@ -100,6 +100,7 @@ public class FlexItem : RalvoVio.UI.Components.Base.ComponentBase
         .AddClass($"min-h-[{MinHeight}]", !string.IsNullOrEmpty(MinHeight))
         .AddClass($"max-h-[{MaxHeight}]", !string.IsNullOrEmpty(MaxHeight))
         .AddClass(PaddingClasses[Padding], Padding != Spacing.None)
+        .AddClass(Class)
         .Build();
 
     /// <inheritdoc />
@@ -107,7 +108,12 @@ public class FlexItem : RalvoVio.UI.Components.Base.ComponentBase
     {
         __builder.OpenElement(0, "div");
         __builder.AddAttribute(1, "class", ComputedClass);
-        __builder.AddContent(2, ChildContent);
+        if (!string.IsNullOrWhiteSpace(Id))
+        {
+            __builder.AddAttribute(2, "id", Id);
+        }
+        __builder.AddMultipleAttributes(3, AdditionalAttributes);
+        __builder.AddContent(4, ChildContent);
         __builder.CloseElement();
     }
 }

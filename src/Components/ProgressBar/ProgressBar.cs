@@ -6,6 +6,7 @@
     using Microsoft.AspNetCore.Components.Rendering;
     using System.Threading.Tasks;
     using System;
+    using System.Globalization;
 
     namespace RalvoVio.UI.Components.ProgressBar
     {
@@ -125,13 +126,7 @@
             {
                 get
                 {
-                    // This cache is cleared only when one of the six tracked parameters changes. A
-                    // change to Width or Class alone leaves the old container classes in place.
-                    if (_cachedContainerClass != null)
-                    {
-                        return _cachedContainerClass;
-                    }
-
+                    // Rebuilt on every read, so a change to Width or Class alone is picked up.
                     var builder = new CssBuilder();
 
                     builder.AddClass(Width);
@@ -248,7 +243,7 @@
             /// <summary>
             /// Gets the computed CSS style for the bar.
             /// </summary>
-            protected string ComputedBarStyle => Indeterminate ? "width: 40%" : $"width: {Percentage}%";
+            protected string ComputedBarStyle => Indeterminate ? "width: 40%" : $"width: {Percentage.ToString(CultureInfo.InvariantCulture)}%";
 
             /// <summary>
             /// Invalidates cached values when observable properties change.
@@ -287,9 +282,9 @@
                 var attributes = new Dictionary<string, object?>
                 {
                     ["role"] = "progressbar",
-                    ["aria-valuenow"] = Indeterminate ? 0 : Value,
-                    ["aria-valuemin"] = Min,
-                    ["aria-valuemax"] = Max
+                    ["aria-valuenow"] = (Indeterminate ? 0 : Value).ToString(CultureInfo.InvariantCulture),
+                    ["aria-valuemin"] = Min.ToString(CultureInfo.InvariantCulture),
+                    ["aria-valuemax"] = Max.ToString(CultureInfo.InvariantCulture)
                 };
 
                 if (!string.IsNullOrWhiteSpace(Id))

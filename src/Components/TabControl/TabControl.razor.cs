@@ -93,6 +93,28 @@ public partial class TabControl : RalvoVio.UI.Components.Base.ComponentBase
 
     private List<TabItem> _tabs = [];
 
+    /// <summary>
+    /// The shown tab; follows ActiveIndex only when that parameter's value changes.
+    /// </summary>
+    private int _activeIndex;
+    private int? _lastActiveIndex;
+
+    protected override void OnParametersSet()
+    {
+        base.OnParametersSet();
+        if (ActiveIndex != _lastActiveIndex)
+        {
+            _lastActiveIndex = ActiveIndex;
+            _activeIndex = ActiveIndex;
+        }
+    }
+
+    /// <summary>
+    /// A TabItem gets its parameters after the tab strip is rendered, so it asks for a re-render
+    /// when its label, icon or disabled state changed.
+    /// </summary>
+    internal void TabChanged() => StateHasChanged();
+
     internal void AddTab(TabItem tab)
     {
         _tabs.Add(tab);
@@ -113,11 +135,12 @@ public partial class TabControl : RalvoVio.UI.Components.Base.ComponentBase
     {
         // Disabled here is the control-wide flag. Per-tab disabling relies on the button's
         // disabled attribute suppressing the click.
-        if (index == ActiveIndex || Disabled) return;
+        if (index == _activeIndex || Disabled) return;
 
         // Set locally before notifying, so the new tab shows even when no two-way binding is
-        // attached. Both callbacks receive the same index, ActiveIndexChanged first.
-        ActiveIndex = index;
+        // attached, and the parameter is left to the parent. Both callbacks receive the same
+        // index, ActiveIndexChanged first.
+        _activeIndex = index;
         await ActiveIndexChanged.InvokeAsync(index);
         await OnTabChange.InvokeAsync(index);
     }
@@ -145,7 +168,7 @@ public partial class TabControl : RalvoVio.UI.Components.Base.ComponentBase
 
     protected string GetTabClass(int index, bool isDisabled)
     {
-        var isActive = index == ActiveIndex;
+        var isActive = index == _activeIndex;
         var builder = new CssBuilder()
             .AddClass("font-medium transition-all duration-150")
             .AddClass(SizeClasses.GetValueOrDefault(Size));
@@ -236,7 +259,7 @@ public partial class TabControl : RalvoVio.UI.Components.Base.ComponentBase
     /// </summary>
     protected Dictionary<string, object> BuildTabAttributes(int index, bool isDisabled)
     {
-        var isActive = index == ActiveIndex;
+        var isActive = index == _activeIndex;
         // These id patterns must match those built in BuildPanelAttributes, so that aria-controls
         // and aria-labelledby link each tab to its panel.
         var tabId = $"{ComponentId}-tab-{index}";
@@ -326,6 +349,18 @@ public class TabItem : Microsoft.AspNetCore.Components.ComponentBase, IDisposabl
     protected override void OnInitialized()
     {
         Parent?.AddTab(this);
+    }
+
+    private (string?, bool, IconName?) _shown;
+
+    protected override void OnParametersSet()
+    {
+        // The parent rendered its tab strip with the previous values; have it render again.
+        if ((Label, Disabled, IconName) != _shown)
+        {
+            _shown = (Label, Disabled, IconName);
+            Parent?.TabChanged();
+        }
     }
 
     public void Dispose()
