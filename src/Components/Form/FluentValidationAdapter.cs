@@ -122,34 +122,72 @@ public class FluentValidationAdapter<TModel> : ComponentBase, IDisposable
             return;
         }
 
-        // Validate only the changed field
-        var validatedFields = new[] { e.FieldIdentifier.FieldName };
-        // Limits rules to the changed member name, e.g. only rules for "Email" run when Email is
-        // edited.
-        var selector = new MemberNameValidatorSelector(validatedFields);
+        // Validate only the changed field, selected by its full path from the root model
+        // (e.g. "Address.Street" or "Items[0].Name"), the form FluentValidation gives rule paths in.
+        var ownerPath = FindPath(EditContext.Model, e.FieldIdentifier.Model, string.Empty,
+            new HashSet<object>(ReferenceEqualityComparer.Instance));
+        var fieldPath = string.IsNullOrEmpty(ownerPath) ? e.FieldIdentifier.FieldName : $"{ownerPath}.{e.FieldIdentifier.FieldName}";
+        var selector = new MemberNameValidatorSelector(new[] { fieldPath });
         var context = new ValidationContext<TModel>(
             (TModel)EditContext.Model,
             new PropertyChain(),
             selector);
 
-        // Error property names are paths from the root model, mapped back to their owning object
-        // below.
+        // Error property names are paths from the root model; a parent rule selected for the path
+        // may also report other fields, so only errors for this exact path are kept.
         var result = _validator.Validate(context);
 
         // Clear previous messages for this field
         _messageStore.Clear(e.FieldIdentifier);
 
         // Apply new messages
-        foreach (var error in result.Errors)
+        foreach (var error in result.Errors.Where(error => error.PropertyName == fieldPath))
         {
-            // A nested name such as "Address.Street" resolves to the Address object, matching the
-            // FieldIdentifier used by the input.
-            var fieldIdentifier = ToFieldIdentifier(EditContext, error.PropertyName);
-            _messageStore.Add(fieldIdentifier, error.ErrorMessage);
+            _messageStore.Add(e.FieldIdentifier, error.ErrorMessage);
         }
 
         // Notify that validation state has changed
         EditContext.NotifyValidationStateChanged();
+    }
+
+    /// <summary>
+    /// Finds the path from the root model to the object owning a field ("" for the root itself,
+    /// "Address", "Items[0]"), walking properties and list items; null when it is not reachable.
+    /// </summary>
+    private static string? FindPath(object current, object target, string path, HashSet<object> visited)
+    {
+        if (ReferenceEquals(current, target))
+        {
+            return path;
+        }
+
+        if (current is string || current.GetType().IsValueType || !visited.Add(current))
+        {
+            return null;
+        }
+
+        if (current is System.Collections.IList list)
+        {
+            for (var i = 0; i < list.Count; i++)
+            {
+                if (list[i] is { } item && FindPath(item, target, $"{path}[{i}]", visited) is { } found)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        foreach (var property in current.GetType().GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+        {
+            if (property.CanRead && property.GetIndexParameters().Length == 0
+                && property.GetValue(current) is { } value
+                && FindPath(value, target, path.Length == 0 ? property.Name : $"{path}.{property.Name}", visited) is { } found)
+            {
+                return found;
+            }
+        }
+        return null;
     }
 
     /// <summary>

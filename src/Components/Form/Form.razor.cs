@@ -287,11 +287,13 @@ public partial class Form<TModel> : ComponentBase
     private static readonly Dictionary<Spacing, string> SpacingClasses = new()
     {
         [Spacing.None] = "gap-0",
+        [Spacing.XXS] = "gap-0.5",
         [Spacing.XS] = "gap-1",
         [Spacing.SM] = "gap-2",
         [Spacing.MD] = "gap-4",
         [Spacing.LG] = "gap-6",
-        [Spacing.XL] = "gap-8"
+        [Spacing.XL] = "gap-8",
+        [Spacing.XXL] = "gap-10"
     };
 
     private static readonly Dictionary<Color, string> ButtonColorClasses = new()
@@ -428,6 +430,18 @@ public partial class Form<TModel> : ComponentBase
             };
             
             ResolvedEditContext.OnFieldChanged += _fieldChangedHandler;
+            ResolvedEditContext.OnValidationStateChanged += OnValidationStateChanged;
+        }
+    }
+
+    /// <summary>
+    /// Re-renders the form so the validation summary box appears and disappears with its messages.
+    /// </summary>
+    private void OnValidationStateChanged(object? sender, ValidationStateChangedEventArgs e)
+    {
+        if (ShowValidationSummary)
+        {
+            StateHasChanged();
         }
     }
 
@@ -436,6 +450,7 @@ public partial class Form<TModel> : ComponentBase
         if (ResolvedEditContext != null && _fieldChangedHandler != null)
         {
             ResolvedEditContext.OnFieldChanged -= _fieldChangedHandler;
+            ResolvedEditContext.OnValidationStateChanged -= OnValidationStateChanged;
         }
         // Cleared even when no context was attached, so a stale handler is never removed from a
         // different context later.

@@ -159,10 +159,12 @@ public class Label : ComponentBase
     /// </summary>
     private string BuildLabelClass()
     {
-        // The base classes always include font-medium and neutral colours. The size, weight,
-        // transform and caller classes are appended after them.
+        // The base classes include neutral colours, and font-medium unless a FontWeight is set.
+        // The size, weight, transform and caller classes are appended after them.
         var builder = new CssBuilder()
-            .AddClass("block font-medium text-neutral-700 dark:text-neutral-300");
+            .AddClass("block")
+            .AddClass("font-medium", !FontWeight.HasValue)
+            .AddClass("text-neutral-700 dark:text-neutral-300");
 
         // Add size-specific classes
         builder.AddClass(Size switch

@@ -41,7 +41,7 @@ public partial class ValidationMessage<TValue> : ComponentBase, IDisposable
     public string? Class { get; set; }
 
     /// <summary>
-    /// Applica il layout con icona accanto ai messaggi
+    /// Mostra un'icona (IconTemplate o l'icona di errore della libreria) accanto a ogni messaggio
     /// </summary>
     [Parameter]
     public bool ShowIcon { get; set; } = false;
@@ -77,8 +77,6 @@ public partial class ValidationMessage<TValue> : ComponentBase, IDisposable
         .AddClass("text-error-600 dark:text-error-400")
         // Size
         .AddClass(TextSizeClasses.GetValueOrDefault(Size, "text-sm"))
-        // Icon layout
-        .AddClass("flex items-start gap-1", ShowIcon)
         // Consumer class
         .AddClass(Class)
         .Build();
