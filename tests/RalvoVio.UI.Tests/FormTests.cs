@@ -158,7 +158,7 @@ public class FormTests : LibraryTestContext
 
         cut.Find("form").Submit();
         var message = cut.FindAll("div").Last(d => d.TextContent.Trim() == "Name required");
-        Assert.NotNull(message.QuerySelector("i.ti-x-circle"));
+        Assert.NotNull(message.QuerySelector("i.ti-circle-x"));
     }
 
     [Fact]
