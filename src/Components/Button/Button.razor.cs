@@ -255,9 +255,9 @@ public class Button : Base.ComponentBase, IAsyncDisposable
     }
 
     /// <summary>
-    /// The instance is disposed before the module that created it. Each disposal has its own try
-    /// block, so a failure on the first (for example a JSDisconnectedException after the circuit is
-    /// gone) never skips the second. Both fields stay null when the tooltip was never initialised.
+    /// The instance's own "dispose" removes its listeners, then it is released before the module
+    /// that created it. Each disposal has its own try block, so a failure on the first (for example
+    /// a JSDisconnectedException after the circuit is gone) never skips the second. Both fields stay null when the tooltip was never initialised.
     /// </summary>
     public async ValueTask DisposeAsync()
     {
@@ -265,6 +265,7 @@ public class Button : Base.ComponentBase, IAsyncDisposable
         {
             try
             {
+                await tooltipInstance.InvokeVoidAsync("dispose");
                 await tooltipInstance.DisposeAsync();
             }
             catch

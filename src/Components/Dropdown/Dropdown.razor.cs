@@ -294,7 +294,7 @@ public partial class Dropdown<T> : InputComponentBase<T>, IAsyncDisposable
     /// </summary>
     protected string DisplayText
     {
-        // Precedence: Text, then the current item's text, then TriggerText, then "Seleziona".
+        // Precedence: Text, the current item's text, TriggerText, Placeholder, then "Seleziona".
         get
         {
             // Modalità solo-display con Text
@@ -304,7 +304,7 @@ public partial class Dropdown<T> : InputComponentBase<T>, IAsyncDisposable
             // Modalità normale con selezione
             return CurrentValue != null
                 ? GetItemText(CurrentValue)
-                : TriggerText ?? "Seleziona";
+                : TriggerText ?? Placeholder ?? "Seleziona";
         }
     }
 
@@ -382,7 +382,7 @@ public partial class Dropdown<T> : InputComponentBase<T>, IAsyncDisposable
     /// </summary>
     protected string ComputedMenuClass =>
         new CssBuilder("absolute z-50")
-            .AddClass(PlacementClasses.GetValueOrDefault(DropdownPlacement.BottomStart))
+            .AddClass(PlacementClasses.GetValueOrDefault(Placement))
             .AddClass("bg-white dark:bg-neutral-800")
             .AddClass("border border-neutral-200 dark:border-neutral-700")
             .AddClass("rounded-lg shadow-md dark:shadow-2xl")
@@ -519,6 +519,7 @@ public partial class Dropdown<T> : InputComponentBase<T>, IAsyncDisposable
         if (CloseOnItemClick)
         {
             IsOpen = false;
+            await RemoveClickOutsideListenerAsync();
             await OnClose.InvokeAsync();
         }
 

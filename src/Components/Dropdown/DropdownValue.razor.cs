@@ -687,18 +687,31 @@ public class DropdownValue<TItem, TValue> : InputComponentBase<TValue>, IAsyncDi
         // as outside.
         builder.AddElementReferenceCapture(3, element => _dropdownRef = element);
 
+        if (!string.IsNullOrWhiteSpace(Label))
+        {
+            builder.OpenComponent<Form.Label>(82);
+            builder.AddComponentParameter(83, "For", InputId);
+            builder.AddComponentParameter(84, "Text", Label);
+            builder.AddComponentParameter(85, "Required", Required);
+            builder.AddComponentParameter(86, "FontWeight", LabelFontWeight);
+            builder.AddComponentParameter(87, "TextTransform", LabelTextTransform);
+            builder.AddComponentParameter(88, "Class", "mb-1.5");
+            builder.CloseComponent();
+        }
+
         builder.OpenElement(4, "div");
         builder.AddAttribute(5, "class", "relative");
 
         // Trigger button
         builder.OpenElement(6, "button");
         builder.AddAttribute(7, "type", "button");
+        builder.AddAttribute(89, "id", InputId);
         builder.AddAttribute(8, "class", ComputedTriggerClass);
         builder.AddAttribute(9, "disabled", Disabled || ReadOnly || IsDisplayOnly);
         builder.AddAttribute(10, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleDropdownAsync));
         builder.AddEventStopPropagationAttribute(11, "onclick", true);
         builder.AddAttribute(12, "aria-haspopup", "true");
-        builder.AddAttribute(13, "aria-expanded", IsOpen);
+        builder.AddAttribute(13, "aria-expanded", IsOpen ? "true" : "false");
         builder.AddAttribute(14, "aria-label", AriaLabel ?? "Menu dropdown");
         builder.AddElementReferenceCapture(15, element => _triggerRef = element);
 

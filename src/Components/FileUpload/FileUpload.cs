@@ -71,7 +71,7 @@ namespace RalvoVio.UI.Components.FileUpload
 
         private Dictionary<string, string> _filePreviewUrls = new();
         private bool IsDragging { get; set; }
-        private string _dropZoneId = string.Empty;
+        private string _dropZoneId => "dropzone-" + InputId;
         private InputFile? InputFileReference { get; set; }
 
         // JS interop fields
@@ -188,7 +188,6 @@ namespace RalvoVio.UI.Components.FileUpload
             {
                 _module = await JSRuntime.InvokeAsync<IJSObjectReference>("import", "./_content/RalvoVio.UI/fileupload.js");
                 _dotNetHelper = DotNetObjectReference.Create(this);
-                _dropZoneId = "dropzone-" + InputId;
                 // The JS side gets the drop-zone id, the input id and a .NET reference, so it can
                 // call OnDragEnter and OnDragLeave.
                 _fileUploadInstance = await _module.InvokeAsync<IJSObjectReference>("initializeFileUpload", _dropZoneId, InputId, _dotNetHelper);
@@ -254,9 +253,9 @@ namespace RalvoVio.UI.Components.FileUpload
             if (Disabled || ReadOnly)
                 return;
 
-            // GetMultipleFiles throws when more files are chosen than this count. int.MaxValue
-            // lifts the cap when MaxFiles is unset.
-            var files = e.GetMultipleFiles(MaxFiles ?? int.MaxValue);
+            // GetMultipleFiles throws when more files are chosen than this count, so it takes them
+            // all and the loop below caps them at MaxFiles.
+            var files = e.GetMultipleFiles(int.MaxValue);
             var newFiles = new List<UploadedFileInfo>();
 
             // Se non multiple, sostituisci
@@ -336,7 +335,7 @@ namespace RalvoVio.UI.Components.FileUpload
 
         protected async Task RemoveFile(UploadedFileInfo file)
         {
-            if (Disabled)
+            if (Disabled || ReadOnly)
                 return;
 
             UploadedFiles.Remove(file);
@@ -425,7 +424,7 @@ namespace RalvoVio.UI.Components.FileUpload
                 var buffer = new byte[imageFile.Size];
                 // With no argument, OpenReadStream allows at most 512,000 bytes.
                 using var stream = imageFile.OpenReadStream();
-                var totalRead = await stream.ReadAsync(buffer.AsMemory(0, buffer.Length));
+                var totalRead = await stream.ReadAtLeastAsync(buffer, buffer.Length, throwOnEndOfStream: false);
 
                 // Converti a Base64
                 var base64 = Convert.ToBase64String(buffer, 0, totalRead);
@@ -535,6 +534,31 @@ namespace RalvoVio.UI.Components.FileUpload
             builder.CloseComponent();
 
             builder.OpenElement(15, "div");
+            builder.AddAttribute(52, "id", _dropZoneId);
+            builder.AddAttribute(53, "class", ComputedDropZoneClass);
+
+            if (UploadIconContent != null)
+            {
+                builder.AddContent(54, UploadIconContent);
+            }
+            else
+            {
+                builder.OpenElement(55, "svg");
+                builder.AddAttribute(56, "class", ComputedIconClass);
+                builder.AddAttribute(57, "fill", "none");
+                builder.AddAttribute(58, "stroke", "currentColor");
+                builder.AddAttribute(59, "viewBox", "0 0 24 24");
+                builder.AddMarkupContent(60, "<path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M7 16a4 4 0 01-.88-7.903A5 5 0 1115.9 6L16 6a5 5 0 011 9.9M15 13l-3-3m0 0l-3 3m3-3v12\"></path>");
+                builder.CloseElement();
+            }
+
+            if (!string.IsNullOrWhiteSpace(DropText))
+            {
+                builder.OpenElement(61, "p");
+                builder.AddAttribute(62, "class", "mt-2 mb-3 text-sm text-center text-neutral-600 dark:text-neutral-400");
+                builder.AddContent(63, DropText);
+                builder.CloseElement();
+            }
 
             builder.OpenElement(16, "button");
             builder.AddAttribute(17, "type", "button");
@@ -568,6 +592,16 @@ namespace RalvoVio.UI.Components.FileUpload
                     builder.OpenElement(29, "div");
                     builder.AddAttribute(30, "class", "flex items-center gap-2 px-3 py-2 bg-neutral-50 dark:bg-neutral-800 rounded-lg border border-neutral-200 dark:border-neutral-700");
 
+                    var preview = ShowPreview && IsImageFile(file) ? GetFilePreview(file) : string.Empty;
+                    if (!string.IsNullOrEmpty(preview))
+                    {
+                        builder.OpenElement(64, "img");
+                        builder.AddAttribute(65, "src", preview);
+                        builder.AddAttribute(66, "alt", file.Name);
+                        builder.AddAttribute(67, "class", "h-10 w-10 flex-shrink-0 rounded object-cover");
+                        builder.CloseElement();
+                    }
+
                     builder.OpenElement(31, "div");
                     builder.AddAttribute(32, "class", "flex-1 min-w-0");
                     builder.OpenElement(33, "p");
@@ -594,7 +628,7 @@ namespace RalvoVio.UI.Components.FileUpload
                         builder.AddMarkupContent(42, "%");
                         builder.CloseElement();
                     }
-                    else if (!Disabled)
+                    else if (!Disabled && !ReadOnly)
                     {
                         builder.OpenElement(43, "button");
                         builder.AddAttribute(44, "type", "button");
@@ -613,6 +647,14 @@ namespace RalvoVio.UI.Components.FileUpload
             }
 
             builder.CloseElement();
+
+            if (!string.IsNullOrWhiteSpace(HelperText))
+            {
+                builder.OpenElement(68, "p");
+                builder.AddAttribute(69, "class", ComputedHelperClass);
+                builder.AddContent(70, HelperText);
+                builder.CloseElement();
+            }
 
             if (!string.IsNullOrWhiteSpace(ErrorMessage))
             {

@@ -22,9 +22,9 @@ public class TooltipBase : RalvoVio.UI.Components.Base.ComponentBase, IAsyncDisp
     {
         await base.OnAfterRenderAsync(firstRender);
 
-        // With no Text nothing is imported, both references stay null, and DisposeAsync skips the
-        // JS cleanup.
-        if (firstRender && !string.IsNullOrEmpty(Text))
+        // Same condition as the tooltip span in Tooltip.razor: with no Text, or while Disabled,
+        // nothing is imported, both references stay null, and DisposeAsync skips the JS cleanup.
+        if (firstRender && !string.IsNullOrWhiteSpace(Text) && !Disabled)
         {
             try
             {
