@@ -450,12 +450,10 @@ public class DatePicker<TValue> : PickerBase<TValue>
     /// </summary>
     private void SyncInputText()
     {
-        var dateTimeValue = GetDateTimeValue();
         // This runs on every parameter update as well as at init. It replaces whatever text is in
-        // the input with the formatted current value, or with empty text when there is no value.
-        _inputText = dateTimeValue.HasValue
-            ? FormatValue(CurrentValue)
-            : string.Empty;
+        // the input with the display-only Text, the formatted current value, or empty text when
+        // there is no value.
+        _inputText = DisplayText;
     }
 
     /// <summary>
@@ -477,6 +475,12 @@ public class DatePicker<TValue> : PickerBase<TValue>
     /// </summary>
     protected async Task CommitInputTextAsync()
     {
+        // Text the user did not change is not re-parsed, so a blur alone changes nothing.
+        if (_inputText == DisplayText)
+        {
+            return;
+        }
+
         // For non-nullable TValue, an empty input leaves the stored value unchanged. The text
         // stays empty until the next sync.
         if (string.IsNullOrWhiteSpace(_inputText))
@@ -489,7 +493,9 @@ public class DatePicker<TValue> : PickerBase<TValue>
             return;
         }
         
-        if (TryParseValueFromString(_inputText, out var result, out var error))
+        // A typed date outside MinDate/MaxDate is refused like a disabled calendar day.
+        if (TryParseValueFromString(_inputText, out var result, out var error)
+            && !IsDateDisabled(((DateTime)(object)result!).Date))
         {
             await HandleValueChangeAsync(result);
             
@@ -643,6 +649,7 @@ public class DatePicker<TValue> : PickerBase<TValue>
         builder.AddAttribute(23, "disabled", Disabled || IsDisplayOnly);
         builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenDropdownAsync));
         builder.AddAttribute(25, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleInputChange));
+        builder.AddAttribute(26, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputFocusAsync));
         builder.AddAttribute(26, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputBlurAsync));
         // Keeps a click in the input from reaching ancestor elements. The same rule applies to
         // every dropdown button below, so interacting inside the dropdown does not bubble out of

@@ -130,8 +130,8 @@ public class DateRangePicker : RangePickerBase<DateTime>
 
         if (CurrentMode == SelectionMode.Start)
         {
-            // Set start date
-            await UpdateRangeAsync(date, End);
+            // Set start date; a new range drops the old end
+            await UpdateRangeAsync(date, null);
             CurrentMode = SelectionMode.End;
             // Keep open for second selection
         }
@@ -331,23 +331,29 @@ public class DateRangePicker : RangePickerBase<DateTime>
     /// </summary>
     protected async Task CommitInputTextAsync()
     {
-        // Blank or whitespace-only text on blur clears both ends of the range; CurrentMode is left
-        // as it was.
+        // Text the user did not change is not re-parsed, so a blur alone changes nothing.
+        if (_inputText == FormatRange())
+            return;
+
+        // Blank or whitespace-only text on blur clears both ends of the range, and the next
+        // calendar click starts a new range.
         if (string.IsNullOrWhiteSpace(_inputText))
         {
             await UpdateRangeAsync(null, null);
+            CurrentMode = SelectionMode.Start;
             return;
         }
 
-        // Try to parse in "date - date" format
-        var parts = _inputText.Split(new[] { " - ", "-" }, StringSplitOptions.RemoveEmptyEntries);
+        // Try to parse in "date - date" format; only " - " separates, so formats with "-" work
+        var parts = _inputText.Split(new[] { " - " }, StringSplitOptions.RemoveEmptyEntries);
         // Two or more parts: only the first two are read, any extra parts are ignored. Both must
         // parse exactly against Format or nothing changes.
         if (parts.Length >= 2)
         {
             var culture = Culture ?? CultureInfo.CurrentCulture;
             if (DateTime.TryParseExact(parts[0].Trim(), Format, culture, DateTimeStyles.None, out var startDate) &&
-                DateTime.TryParseExact(parts[1].Trim(), Format, culture, DateTimeStyles.None, out var endDate))
+                DateTime.TryParseExact(parts[1].Trim(), Format, culture, DateTimeStyles.None, out var endDate) &&
+                !IsDateDisabled(startDate.Date) && !IsDateDisabled(endDate.Date))
             {
                 // Ensure start is before end
                 if (endDate < startDate)
@@ -361,8 +367,9 @@ public class DateRangePicker : RangePickerBase<DateTime>
             }
             else
             {
-                // A failed parse discards the typed text and restores the last committed range, so
-                // the field never shows text that disagrees with Start and End.
+                // A failed parse or a date outside MinDate/MaxDate discards the typed text and
+                // restores the last committed range, so the field never shows text that disagrees
+                // with Start and End.
                 SyncInputText();
             }
         }
@@ -370,7 +377,8 @@ public class DateRangePicker : RangePickerBase<DateTime>
         {
             // Single date - set as start
             var culture = Culture ?? CultureInfo.CurrentCulture;
-            if (DateTime.TryParseExact(parts[0].Trim(), Format, culture, DateTimeStyles.None, out var date))
+            if (DateTime.TryParseExact(parts[0].Trim(), Format, culture, DateTimeStyles.None, out var date) &&
+                !IsDateDisabled(date.Date))
             {
                 // A single date becomes the start with no end, and the next calendar click is
                 // taken as the end date.
@@ -387,6 +395,15 @@ public class DateRangePicker : RangePickerBase<DateTime>
         {
             SyncInputText();
         }
+    }
+
+    /// <summary>
+    /// Clears the range and starts the next selection from the start date.
+    /// </summary>
+    protected override async Task ClearRangeAsync()
+    {
+        CurrentMode = SelectionMode.Start;
+        await base.ClearRangeAsync();
     }
 
     /// <summary>
@@ -500,8 +517,10 @@ public class DateRangePicker : RangePickerBase<DateTime>
         builder.AddAttribute(21, "value", _inputText);
         builder.AddAttribute(22, "placeholder", Placeholder);
         builder.AddAttribute(23, "disabled", Disabled);
+        builder.AddAttribute(23, "readonly", ReadOnly);
         builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenDropdownAsync));
         builder.AddAttribute(25, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleInputChange));
+        builder.AddAttribute(26, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputFocusAsync));
         builder.AddAttribute(26, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputBlurAsync));
         // Stopping click propagation on the input and every dropdown button keeps these clicks
         // from reaching outer handlers that would close the dropdown.

@@ -412,8 +412,7 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
 
     private void SyncInputText()
     {
-        var dateValue = GetDateTimeValue();
-        _inputText = dateValue.HasValue ? FormatValue(CurrentValue) : string.Empty;
+        _inputText = DisplayText;
     }
 
     protected void HandleInputChange(ChangeEventArgs e)
@@ -433,6 +432,9 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
     /// </summary>
     protected async Task CommitInputTextAsync()
     {
+        // Text the user did not change is not re-parsed, so a blur alone keeps the time and seconds.
+        if (_inputText == DisplayText) return;
+
         if (string.IsNullOrWhiteSpace(_inputText))
         {
             if (typeof(TValue) == typeof(DateTime?))
@@ -442,7 +444,9 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
             return;
         }
 
-        if (TryParseValueFromString(_inputText, out var parsed, out _))
+        // A typed value outside MinDateTime/MaxDateTime is refused as the lists refuse it.
+        if (TryParseValueFromString(_inputText, out var parsed, out _)
+            && !IsDateTimeDisabled((DateTime)(object)parsed!))
         {
             await HandleValueChangeAsync(parsed);
             // Re-reads CurrentValue after the change so the calendar follows the committed value.

@@ -138,7 +138,7 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
     protected override string FormatValue(DateTime? value)
     {
         // Shown for an open end, for example "01/02/2024 10:00 - ...". This text does not parse
-        // back as a date, so on blur it falls into the single-date branch.
+        // back as a date; an unchanged text is not parsed on blur.
         if (!value.HasValue)
             return "...";
 
@@ -153,15 +153,18 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
         if (IsDateDisabled(date))
             return;
 
+        // The picked date is stored with the hour and minute already in the lists.
         if (CurrentMode == SelectionMode.StartDate)
         {
             SelectedStartDate = date;
             CurrentMode = SelectionMode.StartTime;
+            UpdateStartDateTime();
         }
         else if (CurrentMode == SelectionMode.EndDate)
         {
             SelectedEndDate = date;
             CurrentMode = SelectionMode.EndTime;
+            UpdateEndDateTime();
         }
 
         StateHasChanged();
@@ -402,6 +405,14 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
         return minutes;
     }
 
+    /// <summary>
+    /// Class names are written out in full, since Tailwind only generates classes it finds in the
+    /// source: blue while picking the start time, green for the end time.
+    /// </summary>
+    private string TimeCellClass(bool isSelected) => CurrentMode == SelectionMode.StartTime
+        ? (isSelected ? "bg-blue-600 text-white" : "hover:bg-blue-50 dark:hover:bg-blue-950 dark:text-neutral-300")
+        : (isSelected ? "bg-green-600 text-white" : "hover:bg-green-50 dark:hover:bg-green-950 dark:text-neutral-300");
+
     private void SyncInputText()
     {
         _inputText = FormatRange();
@@ -420,6 +431,10 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
 
     protected async Task CommitInputTextAsync()
     {
+        // Text the user did not change is not re-parsed, so a blur alone changes nothing.
+        if (_inputText == FormatRange())
+            return;
+
         // Blank text clears both ends of the range.
         if (string.IsNullOrWhiteSpace(_inputText))
         {
@@ -438,10 +453,11 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
             // Both halves must match Format exactly. If either fails, the text reverts to the
             // current range rather than half-updating it.
             if (DateTime.TryParseExact(parts[0].Trim(), Format, culture, DateTimeStyles.None, out var startDate) &&
-                DateTime.TryParseExact(parts[1].Trim(), Format, culture, DateTimeStyles.None, out var endDate))
+                DateTime.TryParseExact(parts[1].Trim(), Format, culture, DateTimeStyles.None, out var endDate) &&
+                !IsDateTimeDisabled(startDate) && !IsDateTimeDisabled(endDate))
             {
                 // A reversed range typed by hand is accepted and swapped, so Start never comes
-                // after End from this path. The bounds are not checked here.
+                // after End from this path. Values outside MinDateTime/MaxDateTime are refused above.
                 if (endDate < startDate)
                 {
                     (startDate, endDate) = (endDate, startDate);
@@ -462,7 +478,8 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
             var culture = Culture ?? CultureInfo.CurrentCulture;
             // This branch also catches a trailing separator, such as "01/02/2024 10:00 - ",
             // because RemoveEmptyEntries leaves one part.
-            if (DateTime.TryParseExact(parts[0].Trim(), Format, culture, DateTimeStyles.None, out var startDate))
+            if (DateTime.TryParseExact(parts[0].Trim(), Format, culture, DateTimeStyles.None, out var startDate) &&
+                !IsDateTimeDisabled(startDate))
             {
                 await UpdateRangeAsync(startDate, null);
                 DisplayMonth = startDate;

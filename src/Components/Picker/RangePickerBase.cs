@@ -416,6 +416,10 @@ public abstract class RangePickerBase<TValue> : RalvoVio.UI.Components.Base.Comp
     /// </summary>
     protected virtual async Task UpdateRangeAsync(TValue? start, TValue? end)
     {
+        // Disabled or read-only pickers ignore changes, as the single pickers do.
+        if (Disabled || ReadOnly)
+            return;
+
         // Ensure start <= end
         if (start.HasValue && end.HasValue)
         {

@@ -318,13 +318,16 @@ public class TimePicker<TValue> : PickerBase<TValue>
         builder.AddAttribute(21, "id", InputId);
         builder.AddAttribute(22, "type", "text");
         builder.AddAttribute(23, "class", ComputedInputClass);
-        builder.AddAttribute(24, "value", CurrentValue is not null ? FormatValue(CurrentValue) : string.Empty);
+        builder.AddAttribute(24, "value", DisplayText);
         builder.AddAttribute(25, "placeholder", Placeholder);
         builder.AddAttribute(26, "disabled", Disabled);
         // The text box cannot be typed into, so the value only comes from the dropdown or from
         // clearing.
         builder.AddAttribute(27, "readonly", "readonly");
-        builder.AddAttribute(28, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleDropdownAsync));
+        // Focus opens the dropdown too, so a click only opens it; a toggle would close it again.
+        builder.AddAttribute(28, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenDropdownAsync));
+        builder.AddAttribute(28, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputFocusAsync));
+        builder.AddAttribute(28, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputBlurAsync));
         // Stopping propagation keeps this click from also reaching handlers on ancestor elements.
         builder.AddEventStopPropagationAttribute(29, "onclick", true);
         builder.AddAttribute(30, "aria-label", AriaLabel);

@@ -367,10 +367,11 @@ public class TimeRangePicker : RangePickerBase<TimeSpan>
         builder.AddAttribute(21, "value", FormatRange());
         builder.AddAttribute(22, "placeholder", Placeholder);
         builder.AddAttribute(23, "disabled", Disabled);
-        // Read-only so the text can only change through the dropdown lists, and clicking it opens
-        // or closes the dropdown.
+        // Read-only so the text can only change through the dropdown lists; clicking or focusing
+        // it opens the dropdown (a click toggle would close what focus just opened).
         builder.AddAttribute(24, "readonly", "readonly");
-        builder.AddAttribute(25, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleDropdownAsync));
+        builder.AddAttribute(25, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenDropdownAsync));
+        builder.AddAttribute(25, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputFocusAsync));
         // Stops propagation so this click does not also reach handlers on parent elements.
         builder.AddEventStopPropagationAttribute(26, "onclick", true);
         builder.CloseElement();
