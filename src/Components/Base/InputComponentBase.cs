@@ -221,17 +221,36 @@ public abstract class InputComponentBase<TValue> : InputBase<TValue>, IThemedCom
     public EventCallback<FocusEventArgs> OnBlur { get; set; }
 
     /// <summary>
-    /// Override OnInitialized to set up the internal value for uncontrolled mode.
+    /// Set once the first parameters have been applied.
+    /// </summary>
+    private bool _parametersApplied;
+
+    /// <summary>
+    /// Gives an input with no binding the ValueExpression the input base requires (it throws
+    /// without one, with or without an EditContext) and, on the first set, shows DefaultValue when
+    /// no binding is passed and Value is unset. The value then lives in Value and keeps what the
+    /// user enters. Inputs that build their own ValueExpression pass an empty view here.
+    /// </summary>
+    public override Task SetParametersAsync(ParameterView parameters)
+    {
+        var bound = parameters.TryGetValue<Expression<Func<TValue>>>(nameof(ValueExpression), out _);
+        parameters.SetParameterProperties(this);
+        if (!_parametersApplied)
+        {
+            _parametersApplied = true;
+            ValueExpression ??= () => Value;
+            if (!bound && DefaultValue != null && EqualityComparer<TValue>.Default.Equals(Value, default))
+                Value = DefaultValue;
+        }
+        return base.SetParametersAsync(ParameterView.Empty);
+    }
+
+    /// <summary>
+    /// Override OnInitialized to subscribe to the form's validation events.
     /// </summary>
     protected override void OnInitialized()
     {
         base.OnInitialized();
-        // Uncontrolled mode requires no binding and a non-null DefaultValue; only then is the
-        // default copied into InternalValue, once at initialization.
-        if (IsUncontrolled)
-        {
-            InternalValue = DefaultValue;
-        }
 
         // Subscribe to validation events if EditContext is available
         if (EditContext != null)

@@ -467,6 +467,8 @@ namespace RalvoVio.UI.Components.Checkbox
             // Attributes from BuildCheckboxAttributes come after class and onclick; a key that
             // repeats one of these would take over.
             __builder.AddMultipleAttributes(5, BuildCheckboxAttributes());
+            __builder.AddAttribute(31, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnFocus.InvokeAsync(e)));
+            __builder.AddAttribute(32, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
 
             // Checkbox visual element
             __builder.OpenElement(6, "div");

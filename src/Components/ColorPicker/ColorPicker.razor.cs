@@ -199,7 +199,7 @@ public partial class ColorPicker : InputComponentBase<string>
     /// <summary>
     /// Swatch button inline style (background color).
     /// </summary>
-    protected string ComputedSwatchStyle => $"background-color: {Value}; background-image: {GetCheckerboardPattern()}";
+    protected string ComputedSwatchStyle => $"background-color: {DisplayValue}; background-image: {GetCheckerboardPattern()}";
 
     /// <summary>
     /// Input CSS classes using InputStyling constants.
@@ -329,8 +329,8 @@ public partial class ColorPicker : InputComponentBase<string>
     /// </summary>
     protected async Task HandleNativeColorInput(ChangeEventArgs e)
     {
-        // Unlike the text input, only Disabled is checked here; SelectColor below also rejects
-        // ReadOnly and display-only mode.
+        // Unlike the text input, only Disabled is checked here; HandleValueChangeAsync below also
+        // rejects ReadOnly, and the panel holding this input is not shown in display-only mode.
         if (Disabled || e.Value == null)
         {
             return;
@@ -338,7 +338,9 @@ public partial class ColorPicker : InputComponentBase<string>
 
         // Falls back to black if ToString yields null.
         var colorValue = e.Value.ToString() ?? "#000000";
-        await SelectColor(colorValue);
+        // The panel stays open while the native input is in use, so the value is set without
+        // SelectColor, which closes it.
+        await HandleValueChangeAsync(colorValue);
     }
 
     /// <summary>
@@ -373,18 +375,19 @@ public partial class ColorPicker : InputComponentBase<string>
     /// <summary>
     /// Handles focus event.
     /// </summary>
-    protected void HandleFocus(FocusEventArgs e)
+    protected async Task HandleFocus(FocusEventArgs e)
     {
         IsFocused = true;
         // Focus always opens the dropdown, while the swatch click toggles it; the markup still
         // hides it when Disabled, ReadOnly or display-only.
         ShowPicker = true;
+        await OnFocus.InvokeAsync(e);
     }
 
     /// <summary>
     /// Handles blur event.
     /// </summary>
-    protected void HandleBlur(FocusEventArgs e)
+    protected async Task HandleBlur(FocusEventArgs e)
     {
         IsFocused = false;
         
@@ -398,6 +401,7 @@ public partial class ColorPicker : InputComponentBase<string>
                 StateHasChanged();
             }
         }));
+        await OnBlur.InvokeAsync(e);
     }
 
     /// <summary>

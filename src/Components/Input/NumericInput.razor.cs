@@ -166,18 +166,14 @@ public partial class NumericInput<TValue> : InputComponentBase<TValue>
     {
         get
         {
-            TValue? value = CurrentValue;
-            // Zero is equal to default for non-nullable numeric types, so a value of 0 displays as
-            // an empty box, the same as null.
-            if (value == null || EqualityComparer<TValue>.Default.Equals(value, default))
-                return string.Empty;
-
-            return FormatValue(value);
+            // The number box takes and reports invariant text, so the value is written the same way;
+            // null shows an empty box, 0 shows "0".
+            return FormatValueForAttribute(CurrentValue);
         }
     }
 
     /// <summary>
-    /// Get the effective culture to use for all numeric conversions
+    /// Get the effective culture used to format the range text
     /// </summary>
     protected CultureInfo EffectiveCulture => Culture ?? CultureInfo.CurrentCulture;
 
@@ -283,31 +279,31 @@ public partial class NumericInput<TValue> : InputComponentBase<TValue>
             {
                 // Integer styles allow a leading sign and surrounding whitespace but no group
                 // separators or decimals, so "1.5" fails for int and long.
-                if (int.TryParse(value, NumberStyles.Integer, EffectiveCulture, out int intValue))
+                if (int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int intValue))
                     parsedValue = intValue;
             }
             else if (type == typeof(long))
             {
-                if (long.TryParse(value, NumberStyles.Integer, EffectiveCulture, out long longValue))
+                if (long.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out long longValue))
                     parsedValue = longValue;
             }
             else if (type == typeof(float))
             {
-                // Float plus AllowThousands accepts exponents and group separators of the
-                // effective culture; in it-IT, "1.234,5" parses as 1234.5.
-                if (float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, EffectiveCulture, out float floatValue))
+                // The browser reports the number box's text in invariant form, so "1.5" is 1.5
+                // whatever the culture; Float plus AllowThousands also accepts exponents.
+                if (float.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float floatValue))
                     parsedValue = floatValue;
             }
             else if (type == typeof(double))
             {
-                if (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, EffectiveCulture, out double doubleValue))
+                if (double.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double doubleValue))
                     parsedValue = doubleValue;
             }
             else if (type == typeof(decimal))
             {
                 // The Number style accepts group and decimal separators but no exponent, so "1e3"
                 // fails for decimal.
-                if (decimal.TryParse(value, NumberStyles.Number, EffectiveCulture, out decimal decimalValue))
+                if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal decimalValue))
                     parsedValue = decimalValue;
             }
             else
@@ -463,8 +459,8 @@ public partial class NumericInput<TValue> : InputComponentBase<TValue>
     /// </summary>
     protected Dictionary<string, object> BuildInputAttributes()
     {
-        // The type is number, so the browser accepts and reports values in invariant format. In
-        // the rendered markup, value is then set from the culture-formatted DisplayValue.
+        // The type is number, so the browser accepts and reports values in invariant format, and
+        // value is set from the invariant DisplayValue.
         var attributes = new Dictionary<string, object>
         {
             { "class", BuildInputClass() },
@@ -480,8 +476,6 @@ public partial class NumericInput<TValue> : InputComponentBase<TValue>
         if (!string.IsNullOrWhiteSpace(Placeholder))
             attributes["placeholder"] = Placeholder;
 
-        // A Min of zero formats to an empty string, so a non-nullable 0 bound renders as an empty
-        // attribute.
         if (Min != null)
             attributes["min"] = FormatValueForAttribute(Min);
 
@@ -514,13 +508,12 @@ public partial class NumericInput<TValue> : InputComponentBase<TValue>
     /// </summary>
     protected string FormatValue(TValue? value)
     {
-        if (value == null || EqualityComparer<TValue>.Default.Equals(value, default))
+        if (value == null)
             return string.Empty;
 
-        // FormatString is applied as a composite format string, so it needs a placeholder such as
-        // "{0:N2}"; a bare "N2" would print literally.
+        // FormatString is a numeric format such as "N2".
         if (!string.IsNullOrWhiteSpace(FormatString))
-            return string.Format(EffectiveCulture, FormatString, value);
+            return ((IFormattable)value).ToString(FormatString, EffectiveCulture);
 
         Type type = Nullable.GetUnderlyingType(typeof(TValue)) ?? typeof(TValue);
 
@@ -542,8 +535,7 @@ public partial class NumericInput<TValue> : InputComponentBase<TValue>
     /// </summary>
     private string FormatValueForAttribute(TValue? value)
     {
-        // Zero returns empty here, as in FormatValue.
-        if (value == null || EqualityComparer<TValue>.Default.Equals(value, default))
+        if (value == null)
             return string.Empty;
 
         // Invariant culture keeps "." as the decimal separator, e.g. 0.5 becomes "0.5" whatever

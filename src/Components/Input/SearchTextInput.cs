@@ -40,8 +40,10 @@ public class SearchTextInput : ComponentBase
     /// <summary>
     /// Handles search text changes and invokes the SearchTextChanged callback.
     /// </summary>
-    private async Task OnValueChanged(string value)
+    private async Task OnValueChanged(string? value)
     {
+        // The clear button sends null; SearchText is never null.
+        value ??= string.Empty;
         // The new text is stored locally so the next render passes it back to TextInput, even if
         // the parent does not re-render.
         SearchText = value;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using RalvoVio.UI.Builders;
@@ -8,6 +9,7 @@ using RalvoVio.UI.Enums;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Components.Web;
 
 namespace RalvoVio.UI.Components.Slider
 {
@@ -387,9 +389,9 @@ namespace RalvoVio.UI.Components.Slider
         /// Percentage is a double formatted with the current culture, so a culture that uses a
         /// comma decimal separator can produce a CSS width such as "25,5%".
         /// </summary>
-        protected string ComputedFilledTrackStyle => $"width: {Percentage}%";
+        protected string ComputedFilledTrackStyle => FormattableString.Invariant($"width: {Percentage}%");
 
-        protected string ComputedThumbStyle => $"left: {Percentage}%";
+        protected string ComputedThumbStyle => FormattableString.Invariant($"left: {Percentage}%");
 
         /// <summary>
         /// The _previous* snapshots are updated here, before the cached getters run during render,
@@ -417,7 +419,7 @@ namespace RalvoVio.UI.Components.Slider
         /// <summary>
         /// Gestisce l'input dal slider.
         /// </summary>
-        protected void HandleInput(ChangeEventArgs e)
+        protected async Task HandleInput(ChangeEventArgs e)
         {
             // Interaction is ignored in disabled, read-only and display-only modes, which keeps a
             // Text-bound slider fixed at its value.
@@ -425,10 +427,12 @@ namespace RalvoVio.UI.Components.Slider
                 return;
 
             // Unparseable input is dropped silently. The value goes through CurrentValueAsString
-            // so the base class runs TryParseValueFromString and validation.
-            if (double.TryParse(e.Value.ToString(), out var newValue))
+            // so the base class runs TryParseValueFromString and validation. The range input
+            // reports invariant text.
+            if (double.TryParse(e.Value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out var newValue))
             {
-                CurrentValueAsString = newValue.ToString();
+                CurrentValueAsString = newValue.ToString(CultureInfo.InvariantCulture);
+                await OnChange.InvokeAsync(newValue);
             }
         }
 
@@ -482,7 +486,7 @@ namespace RalvoVio.UI.Components.Slider
             // For example Min 0, Max 50 and a mark value 10 give 20%. Marks outside the range are
             // pinned to the edges rather than hidden.
             var percent = (markValue - Min) / (Max - Min) * 100;
-            return $"{Math.Clamp(percent, 0, 100)}%";
+            return FormattableString.Invariant($"{Math.Clamp(percent, 0, 100)}%");
         }
 
         /// <inheritdoc />
@@ -495,8 +499,8 @@ namespace RalvoVio.UI.Components.Slider
                 this.Value = textValue.Value;
                 // Non registriamo callback per evitare overhead
                 this.ValueChanged = EventCallback.Factory.Create<double>(this, _ => { });
-                // ValueExpression non ha significato qui
-                this.ValueExpression = (() => textValue.Value);
+                // The expression names this slider's Value, which holds Text
+                this.ValueExpression = () => Value;
             }
             // Value, ValueChanged and ValueExpression are set before base.SetParametersAsync so a
             // Text-only binding still satisfies the input base, which needs these three without a
@@ -513,9 +517,8 @@ namespace RalvoVio.UI.Components.Slider
             out string validationErrorMessage
         )
         {
-            // double.TryParse uses the current culture, so "1.5" and "1,5" are read differently
-            // depending on the thread culture.
-            if (double.TryParse(value, out result))
+            // The invariant culture matches the text the range input reports.
+            if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
             {
                 validationErrorMessage = string.Empty;
                 return true;
@@ -588,15 +591,17 @@ namespace RalvoVio.UI.Components.Slider
             builder.OpenElement(23, "input");
             builder.AddAttribute(24, "type", "range");
             builder.AddAttribute(25, "class", ComputedInputClass);
-            builder.AddAttribute(26, "min", (object)Min);
-            builder.AddAttribute(27, "max", (object)Max);
-            builder.AddAttribute(28, "step", (object)Step);
-            builder.AddAttribute(29, "value", (object)DisplayValue);
+            builder.AddAttribute(26, "min", Min.ToString(CultureInfo.InvariantCulture));
+            builder.AddAttribute(27, "max", Max.ToString(CultureInfo.InvariantCulture));
+            builder.AddAttribute(28, "step", Step.ToString(CultureInfo.InvariantCulture));
+            builder.AddAttribute(29, "value", DisplayValue.ToString(CultureInfo.InvariantCulture));
             // Display-only mode sets both disabled and readonly, in line with the guard in
             // HandleInput.
             builder.AddAttribute(30, "disabled", Disabled || ReadOnly || IsDisplayOnly);
             builder.AddAttribute(31, "readonly", ReadOnly || IsDisplayOnly);
             builder.AddAttribute(32, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleInput));
+            builder.AddAttribute(33, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnFocus.InvokeAsync(e)));
+            builder.AddAttribute(22, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
             builder.CloseElement();
 
             builder.OpenElement(34, "div");

@@ -4,6 +4,7 @@ using RalvoVio.UI.Components.Form;
 using RalvoVio.UI.Constants;
 using RalvoVio.UI.Enums;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 
 namespace RalvoVio.UI.Components.Textarea;
 
@@ -293,7 +294,7 @@ public class Textarea : InputComponentBase<string>
         return true;
     }
 
-    protected void HandleInput(ChangeEventArgs e)
+    protected async Task HandleInput(ChangeEventArgs e)
     {
         // When the field is disabled, read-only or in display-only mode, input is ignored and the
         // bound value never changes.
@@ -304,6 +305,7 @@ public class Textarea : InputComponentBase<string>
         // Setting CurrentValueAsString goes through parsing, ValueChanged and validation
         // notification in the base class.
         CurrentValueAsString = newValue;
+        await OnChange.InvokeAsync(newValue);
     }
 
     protected void HandleChange(ChangeEventArgs e)
@@ -352,10 +354,7 @@ public class Textarea : InputComponentBase<string>
             attributes["maxlength"] = MaxLength.Value;
         }
 
-        if (!string.IsNullOrWhiteSpace(Id))
-        {
-            attributes["id"] = Id;
-        }
+        attributes["id"] = InputId;
 
         if (Required)
         {
@@ -413,6 +412,8 @@ public class Textarea : InputComponentBase<string>
         // Event handlers
         __builder.AddAttribute(9, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleInput));
         __builder.AddAttribute(10, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleChange));
+        __builder.AddAttribute(17, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnFocus.InvokeAsync(e)));
+        __builder.AddAttribute(18, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
 
         // Other attributes
         __builder.AddMultipleAttributes(11, BuildTextareaAttributes());

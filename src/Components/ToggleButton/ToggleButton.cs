@@ -141,11 +141,11 @@ public partial class ToggleButton : InputComponentBase<bool>
             .AddClass(GetValidationBorderClasses(), ShowValidation)
 
             // Color classes
-            .AddClass(ColorClasses.GetValueOrDefault(DisplayValue ? CurrentColor : ColorFalseValue))
-            .AddClass(ColorHoverClasses.GetValueOrDefault(DisplayValue ? CurrentColor : ColorFalseValue), !Disabled && !ReadOnly && !IsDisplayOnly)
+            .AddClass(ColorClasses.GetValueOrDefault(CurrentColor))
+            .AddClass(ColorHoverClasses.GetValueOrDefault(CurrentColor), !Disabled && !ReadOnly && !IsDisplayOnly)
 
             // Focus ring colors
-            .AddClass(FocusRingClasses.GetValueOrDefault(DisplayValue ? CurrentColor : ColorFalseValue))
+            .AddClass(FocusRingClasses.GetValueOrDefault(CurrentColor))
             .Build();
 
     /// <summary>
@@ -176,7 +176,7 @@ public partial class ToggleButton : InputComponentBase<bool>
     /// <summary>
     /// Gestisce il toggle quando l'utente clicca.
     /// </summary>
-    protected void HandleToggleAsync()
+    protected async Task HandleToggleAsync()
     {
         // Display-only and read-only modes ignore clicks, so a Checked value supplied by the
         // parent is never overwritten from inside the component.
@@ -192,6 +192,7 @@ public partial class ToggleButton : InputComponentBase<bool>
         // Goes through the string path so TryParseValueFromString and the base input's change
         // notification run; bool.ToString gives "True"/"False", which bool.TryParse accepts.
         CurrentValueAsString = newValue.ToString();
+        await OnChange.InvokeAsync(newValue);
     }
 
     /// <summary>

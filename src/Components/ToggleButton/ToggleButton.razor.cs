@@ -25,6 +25,8 @@ public partial class ToggleButton
         __builder.AddAttribute(6, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, HandleToggleAsync));
         // Blocca la propagazione del click agli elementi contenitori
         Microsoft.AspNetCore.Components.Web.WebRenderTreeBuilderExtensions.AddEventStopPropagationAttribute(__builder, 7, "onclick", true);
+        __builder.AddAttribute(17, "onfocus", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, e => OnFocus.InvokeAsync(e)));
+        __builder.AddAttribute(18, "onblur", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
 
         // Thumb element
         __builder.OpenElement(8, "span");
