@@ -99,6 +99,8 @@ public abstract class InputComponentBase<TValue> : InputBase<TValue>, IThemedCom
 
     /// <summary>
     /// Gets whether the component is running in uncontrolled mode (no two-way binding attached and a default value supplied).
+    /// SetParametersAsync always supplies a ValueExpression, so this stays false once parameters are set and an
+    /// unbound input keeps its value in Value.
     /// </summary>
     protected bool IsUncontrolled => ValueExpression == null && !ValueChanged.HasDelegate && DefaultValue != null;
 

@@ -386,8 +386,7 @@ namespace RalvoVio.UI.Components.Slider
         }
 
         /// <summary>
-        /// Percentage is a double formatted with the current culture, so a culture that uses a
-        /// comma decimal separator can produce a CSS width such as "25,5%".
+        /// Percentage is formatted with the invariant culture, so CSS gets "25.5%" in any culture.
         /// </summary>
         protected string ComputedFilledTrackStyle => FormattableString.Invariant($"width: {Percentage}%");
 
