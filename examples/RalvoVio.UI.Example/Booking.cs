@@ -6,7 +6,7 @@ public class Booking
 {
     public string Name { get; set; } = "";
     public DateTime? Date { get; set; }
-    public string Room { get; set; } = "";
+    public string? Room { get; set; }
 }
 
 public class BookingValidator : AbstractValidator<Booking>
