@@ -7,7 +7,6 @@ module.exports = {
   safelist: [
     { pattern: /^border-(neutral|primary|success|warning|error|info)-(500|600)$/ }, // Loader ring: its text-* colour as border-*
     { pattern: /^grid-cols-([1-9]|1[0-2])$/ }, // Grid: grid-cols-{ColumnCount}
-    { pattern: /^bg-(blue|green)-(50|100|600|950)$/, variants: ['hover', 'dark:hover'] }, // DateTimeRangePicker accent cells
   ],
   darkMode: 'class',
   theme: {
