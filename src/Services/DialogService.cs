@@ -15,13 +15,24 @@ public class DialogService
     /// Every Show overload ends here; the returned id is the handle Close and CloseWithResult
     /// expect.
     /// </summary>
-    public Guid Show(DialogOptions options)
+    public Guid Show(DialogOptions options) => Show(options, null);
+
+    /// <summary>
+    /// An awaitable dialog's completion is registered before OnShow, so a handler that closes the
+    /// dialog inside OnShow still completes it.
+    /// </summary>
+    private Guid Show(DialogOptions options, Action<object?>? complete)
     {
         var instance = new DialogInstance
         {
             Id = Guid.NewGuid(),
             Options = options
         };
+
+        if (complete != null)
+        {
+            _awaitableDialogs[instance.Id] = complete;
+        }
 
         OnShow?.Invoke(instance);
         return instance.Id;
@@ -82,10 +93,10 @@ public class DialogService
     }
 
     /// <summary>
-    /// Maps a dialog id to the task its caller awaits; Close and CloseAll complete and remove
-    /// entries.
+    /// Maps a dialog id to the completion of the task its caller awaits, given the close result
+    /// (null when closed without one); Close and CloseAll complete and remove entries.
     /// </summary>
-    private readonly Dictionary<Guid, TaskCompletionSource<DialogResult>> _awaitableDialogs = new();
+    private readonly Dictionary<Guid, Action<object?>> _awaitableDialogs = new();
 
     public Task<DialogResult> AlertAsync(string title, string message, string confirmText = "OK")
     {
@@ -101,10 +112,7 @@ public class DialogService
             OnClose = () => CompleteDialog(tcs, DialogResult.Ok)
         };
 
-        var id = Show(options);
-        // Registered after Show, so a handler that closes the dialog inside OnShow finds no entry
-        // yet.
-        _awaitableDialogs[id] = tcs;
+        Show(options, result => CompleteDialog(tcs, result is DialogResult r ? r : DialogResult.Cancel));
 
         return tcs.Task;
     }
@@ -129,8 +137,7 @@ public class DialogService
             OnClose = () => CompleteDialog(tcs, DialogResult.Cancel)
         };
 
-        var id = Show(options);
-        _awaitableDialogs[id] = tcs;
+        Show(options, result => CompleteDialog(tcs, result is DialogResult r ? r : DialogResult.Cancel));
 
         return tcs.Task;
     }
@@ -167,10 +174,10 @@ public class DialogService
             CompleteDialogWithValue(tcs, DialogResult<TResult>.Cancelled());
         };
 
-        var id = Show(options);
-        // The dictionary holds a separate source here, so Close completes that one and leaves the
-        // returned task pending.
-        _awaitableDialogs[id] = new TaskCompletionSource<DialogResult>();
+        // Close and CloseWithResult complete the returned task: Success with a result of type
+        // TResult, otherwise Cancelled.
+        Show(options, result => CompleteDialogWithValue(tcs,
+            result is TResult value ? DialogResult<TResult>.Success(value) : DialogResult<TResult>.Cancelled()));
 
         return tcs.Task;
     }
@@ -204,44 +211,31 @@ public class DialogService
 
     public void Close(Guid id, object? result = null)
     {
-        // Only awaitable dialogs have an entry; any pending one is resolved as Cancel before it is
-        // removed.
-        if (_awaitableDialogs.TryGetValue(id, out var tcs))
+        // Only awaitable dialogs have an entry; a pending one completes with result (Cancel when
+        // there is none) and is removed.
+        if (_awaitableDialogs.Remove(id, out var complete))
         {
-            if (!tcs.Task.IsCompleted)
-            {
-                tcs.SetResult(DialogResult.Cancel);
-            }
-            _awaitableDialogs.Remove(id);
+            complete(result);
         }
 
         OnClose?.Invoke(id);
     }
 
-    public void CloseWithResult<TResult>(Guid id, TResult result)
-    {
-        if (_awaitableDialogs.TryGetValue(id, out var tcs))
-        {
-            _awaitableDialogs.Remove(id);
-        }
-
-        OnClose?.Invoke(id);
-    }
+    public void CloseWithResult<TResult>(Guid id, TResult result) => Close(id, result);
 
     public void CloseAll()
     {
-        // Pending awaiters resolve as Cancel; Guid.Empty then signals listeners to close every
-        // dialog.
-        foreach (var tcs in _awaitableDialogs.Values)
-        {
-            if (!tcs.Task.IsCompleted)
-            {
-                tcs.SetResult(DialogResult.Cancel);
-            }
-        }
+        // Guid.Empty signals listeners to close every dialog; pending awaiters then resolve as
+        // Cancel, so a dialog their continuations open is not closed with the rest.
+        var pending = _awaitableDialogs.Values.ToList();
         _awaitableDialogs.Clear();
 
         OnClose?.Invoke(Guid.Empty);
+
+        foreach (var complete in pending)
+        {
+            complete(null);
+        }
     }
 }
 

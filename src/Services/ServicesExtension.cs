@@ -10,6 +10,8 @@ public static class ServicesExtension
     /// </summary>
     public static IServiceCollection AddRalvoVioUIServices(this IServiceCollection services)
     {
+        // ThemeService reads the theme cookie of the server render through IHttpContextAccessor.
+        services.AddHttpContextAccessor();
         services.AddScoped<ThemeService>();
         // CookieThemeService subscribes to ThemeService in its constructor, so it must be resolved
         // before theme changes are recorded.

@@ -18,6 +18,7 @@ public class ThemeService : IDisposable
     
     private bool _isDarkMode;
     private bool _initialized;
+    private bool _classApplied;
     
     public event Action? OnThemeChanged;
     
@@ -73,19 +74,23 @@ public class ThemeService : IDisposable
 
     private Task OnPersisting()
     {
-        _persistentComponentState.PersistAsJson("RalvoVioTheme", _isDarkMode);
+        // Only a known theme is persisted, so an unknown one is still asked of the page later.
+        if (_initialized)
+        {
+            _persistentComponentState.PersistAsJson("RalvoVioTheme", _isDarkMode);
+        }
         return Task.CompletedTask;
     }
 
     public async Task InitializeAsync()
     {
-        // Once state is known, the DOM is never consulted again.
-        if (_initialized) return;
+        // Once state is known and the class is on <html>, the DOM is never consulted again.
+        if (_initialized && _classApplied) return;
         
         try 
         {
-            // Check DOM state as fallback
-            var isDark = await _jsRuntime.InvokeAsync<bool>("eval", 
+            // Check DOM state as fallback while the state is unknown
+            var isDark = _initialized ? _isDarkMode : await _jsRuntime.InvokeAsync<bool>("eval", 
                 @"(function() { return document.documentElement.classList.contains('dark') || (window.matchMedia && window.matchMedia('(prefers-color-scheme: dark)').matches); })()");
             
             if (isDark != _isDarkMode)
@@ -97,6 +102,11 @@ public class ThemeService : IDisposable
             // Skipped when the JS call throws (for example during prerendering), so a later call
             // can try again.
             _initialized = true;
+
+            // State from persistence, the cookie or prefers-color-scheme gets the class the way
+            // SetThemeAsync sets it; retried by a later call when this JS call throws.
+            await ApplyThemeClassAsync(_isDarkMode);
+            _classApplied = true;
         }
         catch (Exception ex)
         {
@@ -120,19 +130,23 @@ public class ThemeService : IDisposable
     public async Task SetThemeAsync(bool isDark)
     {
         // The setter raises OnThemeChanged, which updates the cookie, before the DOM class is
-        // changed.
+        // changed. A theme set here is known, so it is persisted.
         IsDarkMode = isDark;
+        _initialized = true;
         
         try
         {
-            await _jsRuntime.InvokeVoidAsync("eval", 
-                $"if ({isDark.ToString().ToLower()}) {{ document.documentElement.classList.add('dark'); }} else {{ document.documentElement.classList.remove('dark'); }}");
+            await ApplyThemeClassAsync(isDark);
         }
         catch (Exception ex)
         {
             Console.WriteLine("Error setting theme: " + ex.Message);
         }
     }
+
+    private ValueTask ApplyThemeClassAsync(bool isDark) =>
+        _jsRuntime.InvokeVoidAsync("eval", 
+            $"if ({isDark.ToString().ToLower()}) {{ document.documentElement.classList.add('dark'); }} else {{ document.documentElement.classList.remove('dark'); }}");
 
     /// <summary>
     /// Fire-and-forget; SetThemeAsync catches its own JS errors.

@@ -15,8 +15,10 @@ public class Dialog : DialogBase
         // stops propagation so clicks inside never reach here.
         builder.AddAttribute(2, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, HandleBackdropClick));
         builder.AddAttribute(3, "onkeydown", EventCallback.Factory.Create<KeyboardEventArgs>(this, HandleKeyDown));
-        // tabindex -1 makes the element focusable so it can receive keydown for Escape.
+        // tabindex -1 makes the element focusable so it can receive keydown for Escape; it is
+        // focused on first render.
         builder.AddAttribute(4, "tabindex", "-1");
+        builder.AddElementReferenceCapture(43, element => DialogElement = element);
 
         builder.OpenElement(5, "div");
         builder.AddAttribute(6, "class", DialogContentClass);
@@ -39,6 +41,7 @@ public class Dialog : DialogBase
             {
                 builder.OpenElement(11, "h3");
                 builder.AddAttribute(12, "class", "text-lg font-semibold text-neutral-900 dark:text-neutral-100");
+                builder.AddAttribute(44, "id", TitleId);
                 builder.AddContent(13, Options.Title);
                 builder.CloseElement();
             }

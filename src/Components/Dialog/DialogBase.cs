@@ -1,5 +1,6 @@
 using RalvoVio.UI.Builders;
 using RalvoVio.UI.Components.Base;
+using RalvoVio.UI.Constants;
 using RalvoVio.UI.Enums;
 using RalvoVio.UI.Services;
 using Microsoft.AspNetCore.Components;
@@ -15,6 +16,12 @@ namespace RalvoVio.UI.Components.Dialog;
 public class DialogBase : RalvoVio.UI.Components.Base.ComponentBase
 {
     private bool _isVisible;
+    protected ElementReference DialogElement;
+
+    /// <summary>
+    /// Unique per dialog, so several open dialogs each label themselves with their own title.
+    /// </summary>
+    protected string TitleId { get; } = "dialog-title-" + Guid.NewGuid().ToString("N");
 
     [Parameter]
     public required DialogOptions Options { get; set; }
@@ -47,11 +54,10 @@ public class DialogBase : RalvoVio.UI.Components.Base.ComponentBase
             ["aria-modal"] = "true",
         };
 
-        // The id "dialog-title" is fixed, so several open dialogs with titles would share the same
-        // labelled-by target.
-        if (!string.IsNullOrWhiteSpace(Options.Title))
+        // Only the default title element carries TitleId; a custom Header replaces it.
+        if (Options.Header == null && !string.IsNullOrWhiteSpace(Options.Title))
         {
-            attributes["aria-labelledby"] = "dialog-title";
+            attributes["aria-labelledby"] = TitleId;
         }
 
         return MergeAttributes(attributes);
@@ -68,6 +74,7 @@ public class DialogBase : RalvoVio.UI.Components.Base.ComponentBase
         .AddClass("opacity-0", !_isVisible)
         .AddClass("opacity-100", _isVisible)
         .AddClass("bg-black/50 dark:bg-black/70", Options.ShowBackdrop)
+        .AddClass("backdrop-blur-sm", Options.ShowBackdrop && Options.BlurBackdrop)
         .AddClass(Class)
         .Build();
 
@@ -114,8 +121,10 @@ public class DialogBase : RalvoVio.UI.Components.Base.ComponentBase
         .AddClass("relative bg-white dark:bg-neutral-800")
         .AddClass("w-full")
         .AddClass(SizeClasses[Options.Size])
-        .AddClass("rounded-xl")
-        .AddClass("shadow-xl dark:shadow-2xl")
+        .AddClass(CommonStyles.RoundedClasses[Options.Rounded])
+        .AddClass(CommonStyles.ShadowClasses[Options.Shadow])
+        // Color.Default keeps the neutral surface; any other colour adds a top accent border.
+        .AddClass("border-t-4 " + CommonStyles.BorderColorClasses[Options.Color], Options.Color != Color.Default)
         .AddClass("transition-all duration-150")
         .AddClass("animate-scale-in", _isVisible)
         .AddClass(AnimationClasses[Options.Animation], !_isVisible)
@@ -151,12 +160,13 @@ public class DialogBase : RalvoVio.UI.Components.Base.ComponentBase
     /// <summary>
     /// The dialog first renders with _isVisible false so the hidden classes reach the DOM, then the
     /// short delay and re-render flip it to visible, letting the CSS transition run instead of
-    /// appearing instantly.
+    /// appearing instantly. The dialog element takes focus so it receives Escape.
     /// </summary>
     protected override async Task OnAfterRenderAsync(bool firstRender)
     {
         if (firstRender)
         {
+            await DialogElement.FocusAsync();
             await Task.Delay(10);
             _isVisible = true;
             StateHasChanged();

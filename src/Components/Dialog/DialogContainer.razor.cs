@@ -9,9 +9,10 @@ public class DialogContainer : DialogContainerBase
     {
         foreach (var dialog in Dialogs)
         {
-            // Every dialog uses sequence 0 with no key, so removing one from the middle makes
-            // Blazor reuse components by position and shift Options between them.
+            // Keyed by id, so removing one dialog never hands its component (and hidden state) to
+            // another.
             builder.OpenComponent<Dialog>(0);
+            builder.SetKey(dialog.Id);
             builder.AddComponentParameter(1, "Options", dialog.Options);
             builder.AddComponentParameter(2, "OnClose", EventCallback.Factory.Create(this, () => RemoveDialog(dialog.Id)));
             builder.CloseComponent();

@@ -78,7 +78,8 @@ public class Navbar : RalvoVio.UI.Components.Base.ComponentBase
     public bool Blur { get; set; }
 
     /// <summary>
-    /// Callback invoked when hamburger icons are clicked (for sidebar functionality)
+    /// Callback invoked when hamburger icons are clicked (for sidebar functionality); the hamburger
+    /// button renders only when a handler is given
     /// </summary>
     [Parameter]
     public EventCallback OnHamburgerClick { get; set; }
@@ -148,6 +149,9 @@ public class Navbar : RalvoVio.UI.Components.Base.ComponentBase
         { "static", "" }
     };
 
+    private const string HamburgerClass =
+        "p-2 rounded-md text-neutral-700 hover:bg-neutral-100 dark:text-neutral-300 dark:hover:bg-neutral-700 transition-colors duration-200 ease-out motion-reduce:transition-none";
+
     private string BrandComputedClass =>
         new CssBuilder("flex items-center")
             .AddClass(BrandClass)
@@ -210,16 +214,29 @@ public class Navbar : RalvoVio.UI.Components.Base.ComponentBase
         builder.AddAttribute(3, "onmouseenter", EventCallback.Factory.Create<MouseEventArgs>(this, OnMouseEnter));
         builder.AddAttribute(4, "onmouseleave", EventCallback.Factory.Create<MouseEventArgs>(this, OnMouseLeave));
 
-        RenderSection(builder, 5, Brand, BrandComputedClass);
-        RenderSection(builder, 6, Start, StartComputedClass);
-        RenderSection(builder, 7, Center, CenterComputedClass);
-        RenderSection(builder, 8, End, EndComputedClass);
+        if (OnHamburgerClick.HasDelegate)
+        {
+            builder.OpenRegion(5);
+            builder.OpenElement(0, "button");
+            builder.AddAttribute(1, "type", "button");
+            builder.AddAttribute(2, "class", HamburgerClass);
+            builder.AddAttribute(3, "aria-label", "Toggle sidebar");
+            builder.AddAttribute(4, "onclick", OnHamburgerClick);
+            builder.AddMarkupContent(5, "<svg class=\"w-6 h-6\" fill=\"none\" stroke=\"currentColor\" viewBox=\"0 0 24 24\"><path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M4 6h16M4 12h16M4 18h16\"></path></svg>");
+            builder.CloseElement();
+            builder.CloseRegion();
+        }
+
+        RenderSection(builder, 6, Brand, BrandComputedClass);
+        RenderSection(builder, 7, Start, StartComputedClass);
+        RenderSection(builder, 8, Center, CenterComputedClass);
+        RenderSection(builder, 9, End, EndComputedClass);
 
         // ChildContent is dropped once any named section is given, so the two kinds of content
         // never render together.
         if (ChildContent != null && !HasSections)
         {
-            builder.AddContent(9, ChildContent);
+            builder.AddContent(10, ChildContent);
         }
 
         builder.CloseElement();

@@ -374,13 +374,13 @@ namespace RalvoVio.UI.Components.Sidebar
                 builder.CloseElement();
             }
 
-            // Body and Footer are separate from ChildContent, and only these two slots are
-            // rendered.
-            if (Body != null)
+            // Child content (such as SidebarItem children) fills the body slot when no Body is
+            // given.
+            if ((Body ?? ChildContent) != null)
             {
                 builder.OpenElement(27, "div");
                 builder.AddAttribute(28, "class", BodyClass);
-                builder.AddContent(29, Body);
+                builder.AddContent(29, Body ?? ChildContent);
                 builder.CloseElement();
             }
 

@@ -10,6 +10,9 @@ namespace RalvoVio.UI.Components.Theme
     {
         [Parameter] public RenderFragment ChildContent { get; set; }
         [Inject] private ThemeService ThemeService { get; set; }
+        // Resolved so that the cookie is written for theme changes made through the provider or
+        // the service alone; CookieThemeService subscribes in its constructor.
+        [Inject] private CookieThemeService CookieThemeService { get; set; }
 
         public bool IsDarkMode => ThemeService.IsDarkMode;
 

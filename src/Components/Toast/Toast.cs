@@ -96,10 +96,9 @@ public class Toast : ToastBase
             __builder.AddAttribute(30, "class", "mt-3 h-1 bg-black bg-opacity-10 rounded-full overflow-hidden");
             __builder.OpenElement(31, "div");
             __builder.AddAttribute(32, "class", "h-full " + ProgressBarColorClass + " transition-all ease-linear");
-            // The CSS transition length equals the toast Duration, so the bar animates from the
-            // current percentage to its target over the whole lifetime; for example 5000 means a
-            // five second sweep.
-            __builder.AddAttribute(33, "style", "width: " + ProgressPercentage + "%; transition-duration: " + Duration + "ms;");
+            // Each width step animates over one update interval, so the bar keeps up with the time
+            // left.
+            __builder.AddAttribute(33, "style", "width: " + ProgressPercentage + "%; transition-duration: " + ProgressUpdateInterval + "ms;");
             __builder.CloseElement();
             __builder.CloseElement();
         }

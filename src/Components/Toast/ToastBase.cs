@@ -27,6 +27,11 @@ public class ToastBase : RalvoVio.UI.Components.Base.ComponentBase, IDisposable
     private System.Timers.Timer? _timer;
 
     /// <summary>
+    /// Milliseconds between progress bar updates.
+    /// </summary>
+    protected const int ProgressUpdateInterval = 50;
+
+    /// <summary>
     /// Titolo del toast (opzionale).
     /// </summary>
     [Parameter]
@@ -313,7 +318,7 @@ public class ToastBase : RalvoVio.UI.Components.Base.ComponentBase, IDisposable
         // Progress bar
         if (ShowProgressBar)
         {
-            int updateInterval = 50; // ms
+            int updateInterval = ProgressUpdateInterval;
             // Example: 5000 ms / 50 ms = 100 steps, so each tick removes 1%. Integer division
             // means a Duration under 50 gives 0 steps, and the decrement becomes infinity, which
             // empties the bar on the first tick.

@@ -17,9 +17,10 @@ namespace RalvoVio.UI.Components.Toast;
           __builder.AddAttribute(1, "class", ComputedClass);
           foreach (var notification in Notifications)
           {
-              // No @key is set, so when the oldest toast is removed, the remaining cards are
-              // matched by position and may reuse one another's component state.
+              // Keyed by id, so removing a toast never hands its component state (visibility,
+              // timers) to another card.
               __builder.OpenComponent<Toast>(2);
+              __builder.SetKey(notification.Id);
               __builder.AddComponentParameter(3, "Title", notification.Title);
               __builder.AddComponentParameter(4, "Message", notification.Message);
               __builder.AddComponentParameter(5, "Color", notification.Color);
