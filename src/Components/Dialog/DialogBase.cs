@@ -166,10 +166,10 @@ public class DialogBase : RalvoVio.UI.Components.Base.ComponentBase
     {
         if (firstRender)
         {
-            await DialogElement.FocusAsync();
             await Task.Delay(10);
             _isVisible = true;
             StateHasChanged();
+            await DialogElement.FocusAsync();
         }
     }
 
