@@ -8,8 +8,6 @@ var builder = WebApplication.CreateBuilder(args);
 builder.Services.AddRazorComponents()
     .AddInteractiveServerComponents();
 builder.Services.AddRalvoVioUIServices();
-// ThemeService reads the theme cookie through it on the server render.
-builder.Services.AddHttpContextAccessor();
 // Form finds its model's validator as IValidator<TModel>.
 builder.Services.AddScoped<IValidator<Booking>, BookingValidator>();
 
