@@ -608,19 +608,19 @@ public class DatePicker<TValue> : PickerBase<TValue>
         // Stores the container element reference in the base class on each render.
         builder.AddElementReferenceCapture(3, element => ContainerRef = element);
 
-        builder.OpenElement(4, "div");
-        builder.AddAttribute(5, "class", "relative");
-
         // Etichetta
         if (!string.IsNullOrWhiteSpace(Label))
         {
-            builder.OpenComponent<Form.Label>(6);
-            builder.AddComponentParameter(7, "For", InputId);
-            builder.AddComponentParameter(8, "Text", Label);
-            builder.AddComponentParameter(9, "Required", Required);
-            builder.AddComponentParameter(10, "Class", "mb-1.5");
+            builder.OpenComponent<Form.Label>(4);
+            builder.AddComponentParameter(5, "For", InputId);
+            builder.AddComponentParameter(6, "Text", Label);
+            builder.AddComponentParameter(7, "Required", Required);
+            builder.AddComponentParameter(8, "Class", "mb-1.5");
             builder.CloseComponent();
         }
+
+        builder.OpenElement(9, "div");
+        builder.AddAttribute(10, "class", "relative");
 
         // Icona iniziale
         if (IconStartFragment != null)
@@ -687,7 +687,8 @@ public class DatePicker<TValue> : PickerBase<TValue>
         {
             builder.OpenElement(40, "button");
             builder.AddAttribute(41, "type", "button");
-            builder.AddAttribute(42, "class", "absolute right-2 top-1/2 -translate-y-1/2 text-neutral-400 dark:text-neutral-500 hover:text-neutral-600 dark:hover:text-neutral-300");
+            // Left of the validation icon (right-3) when one is shown, so the icon does not cover it.
+            builder.AddAttribute(42, "class", (ShowValidationIcon && ShouldShowValidationState ? "absolute right-10" : "absolute right-2") + " top-1/2 -translate-y-1/2 text-neutral-400 dark:text-neutral-500 hover:text-neutral-600 dark:hover:text-neutral-300");
             builder.AddAttribute(43, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClearValueAsync));
             builder.AddEventStopPropagationAttribute(44, "onclick", true);
             builder.AddMarkupContent(45, "<svg class=\"w-4 h-4\" fill=\"currentColor\" viewBox=\"0 0 20 20\"><path fill-rule=\"evenodd\" d=\"M4.293 4.293a1 1 0 011.414 0L10 8.586l4.293-4.293a1 1 0 111.414 1.414L11.414 10l4.293 4.293a1 1 0 01-1.414 1.414L10 11.414l-4.293 4.293a1 1 0 01-1.414-1.414L8.586 10 4.293 5.707a1 1 0 010-1.414z\" clip-rule=\"evenodd\"></path></svg>");

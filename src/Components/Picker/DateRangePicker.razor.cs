@@ -480,22 +480,22 @@ public class DateRangePicker : RangePickerBase<DateTime>
         // handling.
         builder.AddElementReferenceCapture(3, reference => ContainerRef = reference);
 
-        builder.OpenElement(4, "div");
-        builder.AddAttribute(5, "class", "relative");
-
-        // Input row
-        builder.OpenElement(6, "div");
-        builder.AddAttribute(7, "class", "flex items-center gap-2");
-
         if (!string.IsNullOrWhiteSpace(Label))
         {
-            builder.OpenComponent<RalvoVio.UI.Components.Form.Label>(8);
-            builder.AddComponentParameter(9, "For", InputId);
-            builder.AddComponentParameter(10, "Text", Label);
-            builder.AddComponentParameter(11, "Required", Required);
-            builder.AddComponentParameter(12, "Class", "mb-1.5");
+            builder.OpenComponent<RalvoVio.UI.Components.Form.Label>(4);
+            builder.AddComponentParameter(5, "For", InputId);
+            builder.AddComponentParameter(6, "Text", Label);
+            builder.AddComponentParameter(7, "Required", Required);
+            builder.AddComponentParameter(8, "Class", "mb-1.5");
             builder.CloseComponent();
         }
+
+        builder.OpenElement(9, "div");
+        builder.AddAttribute(10, "class", "relative");
+
+        // Input row
+        builder.OpenElement(11, "div");
+        builder.AddAttribute(12, "class", "flex items-center gap-2");
 
         if (IconStartFragment != null)
         {

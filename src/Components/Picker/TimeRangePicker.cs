@@ -331,18 +331,18 @@ public class TimeRangePicker : RangePickerBase<TimeSpan>
         // The captured reference is stored in ContainerRef for the base class.
         builder.AddElementReferenceCapture(3, element => ContainerRef = element);
 
-        builder.OpenElement(4, "div");
-        builder.AddAttribute(5, "class", "relative");
-
         if (!string.IsNullOrWhiteSpace(Label))
         {
-            builder.OpenComponent<RalvoVio.UI.Components.Form.Label>(6);
-            builder.AddComponentParameter(7, "For", InputId);
-            builder.AddComponentParameter(8, "Text", Label);
-            builder.AddComponentParameter(9, "Required", Required);
-            builder.AddComponentParameter(10, "Class", "mb-1.5");
+            builder.OpenComponent<RalvoVio.UI.Components.Form.Label>(4);
+            builder.AddComponentParameter(5, "For", InputId);
+            builder.AddComponentParameter(6, "Text", Label);
+            builder.AddComponentParameter(7, "Required", Required);
+            builder.AddComponentParameter(8, "Class", "mb-1.5");
             builder.CloseComponent();
         }
+
+        builder.OpenElement(9, "div");
+        builder.AddAttribute(10, "class", "relative");
 
         builder.OpenElement(11, "div");
         builder.AddAttribute(12, "class", "flex items-center gap-2");

@@ -1,0 +1,32 @@
+using Microsoft.AspNetCore.Components;
+using RalvoVio.UI.Components.Picker;
+
+namespace RalvoVio.UI.Tests;
+
+/// <summary>
+/// Faults seen in the example app in a browser that markup can show.
+/// </summary>
+public class BrowserFoundTests : LibraryTestContext
+{
+    // The clear button is centred on the box it sits in (absolute, top-1/2); with the label inside
+    // that box it lands on the input's top border, and a DateRangePicker's label sat beside the input.
+    private static void AssertLabelAboveClearBox<T>(IRenderedComponent<T> cut) where T : IComponent
+    {
+        var box = cut.Find("button.absolute").Closest(".relative")!;
+        Assert.Empty(box.QuerySelectorAll("label"));
+        Assert.Equal("Label", cut.Find("label").TextContent.Trim());
+    }
+
+    [Fact]
+    public void Pickers_WithLabel_LabelIsAboveTheInputBox()
+    {
+        DateTime? date = new DateTime(2024, 3, 5);
+        TimeSpan? time = new TimeSpan(9, 30, 0);
+        AssertLabelAboveClearBox(Render<DatePicker<DateTime?>>(p => p.Add(x => x.Label, "Label").Add(x => x.Value, date)));
+        AssertLabelAboveClearBox(Render<DateTimePicker<DateTime?>>(p => p.Add(x => x.Label, "Label").Add(x => x.Value, date)));
+        AssertLabelAboveClearBox(Render<TimePicker<TimeSpan?>>(p => p.Add(x => x.Label, "Label").Add(x => x.Value, time)));
+        AssertLabelAboveClearBox(Render<DateRangePicker>(p => p.Add(x => x.Label, "Label").Add(x => x.Start, date!.Value)));
+        AssertLabelAboveClearBox(Render<DateTimeRangePicker>(p => p.Add(x => x.Label, "Label").Add(x => x.Start, date!.Value)));
+        AssertLabelAboveClearBox(Render<TimeRangePicker>(p => p.Add(x => x.Label, "Label").Add(x => x.Start, time!.Value)));
+    }
+}
