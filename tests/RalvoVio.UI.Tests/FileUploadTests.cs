@@ -57,7 +57,7 @@ public class FileUploadTests : LibraryTestContext
     [Fact]
     public void Files_too_large_or_of_a_wrong_type_are_listed_with_their_error()
     {
-        var cut = RenderUpload(p => p.Add(x => x.MaxFileSize, 10).Add(x => x.Accept, "image/*,.pdf"));
+        var cut = Render<FileUpload>(p => p.Add(x => x.UploadedFiles, _files).Add(x => x.MaxFileSize, 10).Add(x => x.Accept, "image/*,.pdf"));
 
         Upload(cut,
             InputFileContent.CreateFromText("far more than ten bytes", "big.pdf", contentType: "application/pdf"),
@@ -66,6 +66,10 @@ public class FileUploadTests : LibraryTestContext
 
         Assert.Equal(["File troppo grande. Max: 10 B", "Tipo di file non supportato", null], _files.Select(f => f.ErrorMessage));
         Assert.Contains("Tipo di file non supportato", cut.Markup);
+        // A rejected file never uploads, so it gets a remove button rather than a stuck "0%".
+        Assert.Equal(2, cut.FindAll("button.p-1").Count);
+        cut.FindAll("button.p-1")[0].Click();
+        Assert.Equal(["a.txt", "b.pdf"], _files.Select(f => f.Name));
     }
 
     [Fact]

@@ -619,8 +619,8 @@ namespace RalvoVio.UI.Components.FileUpload
                     builder.CloseElement();
 
                     // While progress is under 100, a percentage shows in place of the remove
-                    // button.
-                    if (ShowProgress && file.UploadProgress < 100)
+                    // button; a file that failed a check never progresses, so it keeps the button.
+                    if (ShowProgress && file.UploadProgress < 100 && string.IsNullOrWhiteSpace(file.ErrorMessage))
                     {
                         builder.OpenElement(39, "div");
                         builder.AddAttribute(40, "class", "flex-shrink-0 text-xs text-neutral-500 dark:text-neutral-400");
