@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Components;
+using RalvoVio.UI.Components.ColorPicker;
 using RalvoVio.UI.Components.Picker;
 
 namespace RalvoVio.UI.Tests;
@@ -28,5 +29,14 @@ public class BrowserFoundTests : LibraryTestContext
         AssertLabelAboveClearBox(Render<DateRangePicker>(p => p.Add(x => x.Label, "Label").Add(x => x.Start, date!.Value)));
         AssertLabelAboveClearBox(Render<DateTimeRangePicker>(p => p.Add(x => x.Label, "Label").Add(x => x.Start, date!.Value)));
         AssertLabelAboveClearBox(Render<TimeRangePicker>(p => p.Add(x => x.Label, "Label").Add(x => x.Start, time!.Value)));
+    }
+
+    // The swatch sat under the text box that follows it, and its checkerboard was painted over the colour.
+    [Fact]
+    public void ColorPicker_SwatchIsAboveTheInputAndShowsItsColourOnTop()
+    {
+        var swatch = Render<ColorPicker>(p => p.Add(x => x.Value, "#ff0000")).Find("div[style]");
+        Assert.Contains("z-10", swatch.ClassList);
+        Assert.Contains("background-image: linear-gradient(#ff0000, #ff0000), linear-gradient(45deg", swatch.GetAttribute("style"));
     }
 }

@@ -190,7 +190,7 @@ public partial class ColorPicker : InputComponentBase<string>
     /// Swatch button CSS classes.
     /// </summary>
     protected string ComputedSwatchClass => new CssBuilder()
-        .AddClass("absolute top-1/2 -translate-y-1/2 rounded border-2 cursor-pointer transition-all")
+        .AddClass("absolute z-10 top-1/2 -translate-y-1/2 rounded border-2 cursor-pointer transition-all")
         .AddClass("border-neutral-300 dark:border-neutral-700 hover:border-neutral-400 dark:hover:border-neutral-500", !Disabled)
         .AddClass("border-neutral-200 dark:border-neutral-800", Disabled)
         .AddClass(SwatchSizeClasses.GetValueOrDefault(Size))
@@ -199,7 +199,7 @@ public partial class ColorPicker : InputComponentBase<string>
     /// <summary>
     /// Swatch button inline style (background color).
     /// </summary>
-    protected string ComputedSwatchStyle => $"background-color: {DisplayValue}; background-image: {GetCheckerboardPattern()}";
+    protected string ComputedSwatchStyle => $"background-color: {DisplayValue}; background-image: linear-gradient({DisplayValue}, {DisplayValue}), {GetCheckerboardPattern()}";
 
     /// <summary>
     /// Input CSS classes using InputStyling constants.
@@ -448,8 +448,8 @@ public partial class ColorPicker : InputComponentBase<string>
     /// </summary>
     protected string GetCheckerboardPattern()
     {
-        // Two identical layers drawn over the swatch colour, so a colour with transparency shows a
-        // pattern behind it.
+        // Two identical layers drawn under the colour layer of ComputedSwatchStyle, so a colour
+        // with transparency shows a pattern behind it.
         return "linear-gradient(45deg, #ccc 25%, transparent 25%, transparent 75%, #ccc 75%, #ccc), linear-gradient(45deg, #ccc 25%, transparent 25%, transparent 75%, #ccc 75%, #ccc)";
     }
 
