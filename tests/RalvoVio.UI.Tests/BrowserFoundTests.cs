@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Components;
 using RalvoVio.UI.Components.ColorPicker;
+using RalvoVio.UI.Components.Input;
 using RalvoVio.UI.Components.Picker;
 
 namespace RalvoVio.UI.Tests;
@@ -38,5 +39,18 @@ public class BrowserFoundTests : LibraryTestContext
         var swatch = Render<ColorPicker>(p => p.Add(x => x.Value, "#ff0000")).Find("div[style]");
         Assert.Contains("z-10", swatch.ClassList);
         Assert.Contains("background-image: linear-gradient(#ff0000, #ff0000), linear-gradient(45deg", swatch.GetAttribute("style"));
+    }
+
+    // An int box without Min/Max got min="0" max="0", so the arrow keys and spinner could not step.
+    [Fact]
+    public void NumericInput_OfInt_GetsOnlyTheLimitsItIsGiven()
+    {
+        var free = Render<NumericInput<int>>(p => p.Add(x => x.Value, 7).Add(x => x.ShowRange, true));
+        var box = free.Find("input");
+        Assert.Equal((null, null, null), (box.GetAttribute("min"), box.GetAttribute("max"), box.GetAttribute("step")));
+        Assert.DoesNotContain("Range", free.Markup);
+
+        box = Render<NumericInput<int>>(p => p.Add(x => x.Min, 0).Add(x => x.Step, 5)).Find("input");
+        Assert.Equal(("0", null, "5"), (box.GetAttribute("min"), box.GetAttribute("max"), box.GetAttribute("step")));
     }
 }

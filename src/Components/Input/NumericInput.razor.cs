@@ -177,11 +177,20 @@ public partial class NumericInput<TValue> : InputComponentBase<TValue>
     /// </summary>
     protected CultureInfo EffectiveCulture => Culture ?? CultureInfo.CurrentCulture;
 
+    // A non-nullable TValue's Min, Max and Step are never null, so whether they were given is
+    // whether the caller passed them; otherwise an int box gets min=0 max=0 and cannot step.
+    private bool _minGiven, _maxGiven, _stepGiven;
+    protected bool HasMin => _minGiven && Min != null;
+    protected bool HasMax => _maxGiven && Max != null;
+
     /// <summary>
     /// Override SetParametersAsync to ensure ValueExpression is always set, also when no ValueExpression is supplied
     /// </summary>
     public override async Task SetParametersAsync(ParameterView parameters)
     {
+        _minGiven = parameters.TryGetValue<TValue>(nameof(Min), out _);
+        _maxGiven = parameters.TryGetValue<TValue>(nameof(Max), out _);
+        _stepGiven = parameters.TryGetValue<TValue>(nameof(Step), out _);
         // Only the presence of these parameters matters here; their values are read later through
         // the normal parameter assignment.
         var hasValueExpression = parameters.TryGetValue<Expression<Func<TValue>>>("ValueExpression", out _);
@@ -476,13 +485,13 @@ public partial class NumericInput<TValue> : InputComponentBase<TValue>
         if (!string.IsNullOrWhiteSpace(Placeholder))
             attributes["placeholder"] = Placeholder;
 
-        if (Min != null)
+        if (HasMin)
             attributes["min"] = FormatValueForAttribute(Min);
 
-        if (Max != null)
+        if (HasMax)
             attributes["max"] = FormatValueForAttribute(Max);
 
-        if (Step != null)
+        if (_stepGiven && Step != null)
             attributes["step"] = FormatValueForAttribute(Step);
 
         if (!string.IsNullOrWhiteSpace(Autocomplete))
