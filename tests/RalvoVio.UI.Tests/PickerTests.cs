@@ -160,4 +160,22 @@ public class PickerTests : LibraryTestContext
         time.Find("input").Click();
         Assert.False(IsOpen(time));
     }
+
+    [Fact]
+    public void UnboundPickers_ShowWhatIsPickedAndCleared_AndABlurKeepsIt()
+    {
+        var date = Render<DatePicker<DateTime?>>(p => p.Add(x => x.DefaultValue, new DateTime(2024, 3, 5)));
+        date.Find("input").Focus();
+        ClickText(date, "button", "20");
+        Assert.Equal("20/03/2024", date.Find("input").GetAttribute("value"));
+        date.Find("input").Blur();
+        Assert.Equal(new DateTime(2024, 3, 20), date.Instance.Value);
+        date.Find("button.absolute").Click();
+        Assert.Equal("", date.Find("input").GetAttribute("value"));
+
+        var dateTime = Render<DateTimePicker<DateTime?>>(p => p.Add(x => x.DefaultValue, new DateTime(2024, 3, 5, 10, 0, 0)));
+        dateTime.Find("input").Click();
+        ClickText(dateTime, "button", "20");
+        Assert.StartsWith("20/03/2024", dateTime.Find("input").GetAttribute("value"));
+    }
 }

@@ -289,8 +289,10 @@ public class DatePicker<TValue> : PickerBase<TValue>
         }
         
         // The value is committed before the dropdown closes, so the close happens with the new
-        // value already in place.
+        // value already in place. The text follows it here too, as no parent re-render does so
+        // for an unbound picker.
         await HandleValueChangeAsync(newValue);
+        SyncInputText();
         await CloseDropdownAsync();
     }
 
@@ -445,6 +447,13 @@ public class DatePicker<TValue> : PickerBase<TValue>
     // GESTIONE INPUT
     // ============================================
     
+    /// <inheritdoc />
+    protected override async Task ClearValueAsync()
+    {
+        await base.ClearValueAsync();
+        SyncInputText();
+    }
+
     /// <summary>
     /// Sincronizza il testo dell'input con il valore corrente.
     /// </summary>

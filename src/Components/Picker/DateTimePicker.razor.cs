@@ -285,6 +285,8 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
             var typedValue = (TValue)(object)newDateTime;
             _ = HandleValueChangeAsync(typedValue);
         }
+        // The text follows the new value, as no parent re-render does so for an unbound picker.
+        SyncInputText();
     }
 
     protected async Task ApplyDateTimeAsync()
@@ -408,6 +410,13 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
             minutes.Add(i);
         }
         return minutes;
+    }
+
+    /// <inheritdoc />
+    protected override async Task ClearValueAsync()
+    {
+        await base.ClearValueAsync();
+        SyncInputText();
     }
 
     private void SyncInputText()
