@@ -42,6 +42,10 @@ public class RangePickerTests : LibraryTestContext
         Assert.Equal((new DateTime(2024, 3, 10), new DateTime(2024, 3, 20)), _ranges[^1]);
         Assert.Equal(new DateTime(2024, 3, 20), cut.Instance.End);
         Assert.False(IsOpen(cut));
+        // Unbound, the text follows the new range, so a blur keeps it.
+        Assert.Equal("10/03/2024 - 20/03/2024", cut.Find("input").GetAttribute("value"));
+        cut.Find("input").Blur();
+        Assert.Equal(new DateTime(2024, 3, 10), cut.Instance.Start);
     }
 
     [Fact]

@@ -313,6 +313,15 @@ public class DateRangePicker : RangePickerBase<DateTime>
     }
 
     /// <summary>
+    /// The text follows every range update, as no parent re-render does so for an unbound picker.
+    /// </summary>
+    protected override async Task UpdateRangeAsync(DateTime? start, DateTime? end)
+    {
+        await base.UpdateRangeAsync(start, end);
+        SyncInputText();
+    }
+
+    /// <summary>
     /// Handles input change (for editable text field).
     /// </summary>
     protected void HandleInputChange(ChangeEventArgs e)

@@ -418,6 +418,15 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
         _inputText = FormatRange();
     }
 
+    /// <summary>
+    /// The text follows every range update, as no parent re-render does so for an unbound picker.
+    /// </summary>
+    protected override async Task UpdateRangeAsync(DateTime? start, DateTime? end)
+    {
+        await base.UpdateRangeAsync(start, end);
+        SyncInputText();
+    }
+
     protected void HandleInputChange(ChangeEventArgs e)
     {
         _inputText = e.Value?.ToString() ?? string.Empty;
