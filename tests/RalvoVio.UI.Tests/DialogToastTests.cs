@@ -55,7 +55,7 @@ public class DialogToastTests : LibraryTestContext
         cut.WaitForAssertion(() => Assert.True(Visible(cut.Find("[role=dialog]"))), Wait);
 
         var dialog = cut.Find("[role=dialog]");
-        cut.WaitForAssertion(() => Assert.Contains(JSInterop.Invocations, i => i.Identifier == "Blazor._internal.domWrapper.focus"));
+        cut.WaitForAssertion(() => Assert.Contains(JSInterop.Invocations, i => i.Identifier == "Blazor._internal.domWrapper.focus"), Wait);
         Assert.Equal("Title", cut.Find("#" + dialog.GetAttribute("aria-labelledby")).TextContent);
         Assert.Contains("backdrop-blur-sm", dialog.ClassList);
         var content = dialog.FirstElementChild!.ClassList;

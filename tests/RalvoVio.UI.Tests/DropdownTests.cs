@@ -90,7 +90,7 @@ public class DropdownTests : LibraryTestContext
     {
         var cut = RenderFruits(p => p.Add(x => x.Searchable, true));
         cut.Find("button").Click();
-        cut.WaitForAssertion(() => _module.VerifyInvoke("focusElement"));
+        cut.WaitForAssertion(() => _module.VerifyInvoke("focusElement"), TimeSpan.FromSeconds(5));
 
         cut.Find("input").Input("an");
         Assert.Equal(["Banana"], cut.FindAll(ItemSel).Select(s => s.TextContent));

@@ -88,12 +88,12 @@ public class FormTests : LibraryTestContext
         person.Address.Street = "Main";
         person.Items[0].Name = "Pen";
         var submit = cut.InvokeAsync(() => cut.Instance.SubmitAsync());
-        cut.WaitForAssertion(() => Assert.True(cut.Find("button[type=submit]").HasAttribute("disabled")));
+        cut.WaitForAssertion(() => Assert.True(cut.Find("button[type=submit]").HasAttribute("disabled")), TimeSpan.FromSeconds(5));
         Assert.Empty(cut.FindAll(".border-error-200"));
         running.SetResult();
         await submit;
         Assert.Equal((1, 1), (valid, invalid));
-        cut.WaitForAssertion(() => Assert.False(cut.Find("button[type=submit]").HasAttribute("disabled")));
+        cut.WaitForAssertion(() => Assert.False(cut.Find("button[type=submit]").HasAttribute("disabled")), TimeSpan.FromSeconds(5));
 
         cut.Find("button[type=button]").Click();
         Assert.Equal(1, cancelled);

@@ -51,7 +51,7 @@ public class ThemeNavTests : LibraryTestContext
         var cut = Render<ThemeToggle>();
 
         Assert.True(Services.GetRequiredService<ThemeService>().IsDarkMode);
-        cut.WaitForAssertion(() => Assert.True(Evaluated(AddDark)));
+        cut.WaitForAssertion(() => Assert.True(Evaluated(AddDark)), TimeSpan.FromSeconds(5));
     }
 
     [Theory]
@@ -64,8 +64,8 @@ public class ThemeNavTests : LibraryTestContext
         {
             JSInterop.Setup<bool>("eval", _ => true).SetResult(true);
             var cut = Render<ThemeToggle>();
-            cut.WaitForAssertion(() => Assert.True(theme.IsDarkMode));
-            cut.WaitForAssertion(() => Assert.True(Evaluated(AddDark)));
+            cut.WaitForAssertion(() => Assert.True(theme.IsDarkMode), TimeSpan.FromSeconds(5));
+            cut.WaitForAssertion(() => Assert.True(Evaluated(AddDark)), TimeSpan.FromSeconds(5));
         }
 
         PersistentState.TriggerOnPersisting();

@@ -108,7 +108,6 @@
             // Cached computed classes
             private string? _cachedTrackClass;
             private string? _cachedBarClass;
-            private string? _cachedContainerClass;
             private string? _cachedLabelClass;
 
             // Cache invalidation
@@ -132,9 +131,7 @@
                     builder.AddClass(Width);
                     builder.AddClass(Class);
 
-                    _cachedContainerClass = builder.Build();
-
-                    return _cachedContainerClass;
+                    return builder.Build();
                 }
             }
 
@@ -260,7 +257,6 @@
                 {
                     _cachedTrackClass = null;
                     _cachedBarClass = null;
-                    _cachedContainerClass = null;
                     _cachedLabelClass = null;
 
                     _previousSize = Size;
