@@ -93,7 +93,8 @@ public class DropdownTests : LibraryTestContext
         cut.WaitForAssertion(() => _module.VerifyInvoke("focusElement"), TimeSpan.FromSeconds(5));
 
         cut.Find("input").Input("an");
-        Assert.Equal(["Banana"], cut.FindAll(ItemSel).Select(s => s.TextContent));
+        // The open sequence may still be finishing its last render after the focus call.
+        cut.WaitForAssertion(() => Assert.Equal(["Banana"], cut.FindAll(ItemSel).Select(s => s.TextContent)), TimeSpan.FromSeconds(5));
 
         cut.Find("input").Input("zz");
         Assert.Empty(cut.FindAll(ItemSel));
