@@ -473,16 +473,10 @@ public class DatePicker<TValue> : PickerBase<TValue>
         _inputText = e.Value?.ToString() ?? string.Empty;
     }
 
-    protected override async Task HandleInputBlurAsync(FocusEventArgs args)
-    {
-        await CommitInputTextAsync();
-        await base.HandleInputBlurAsync(args);
-    }
-
     /// <summary>
     /// Gestisce il blur dell'input (quando l'utente perde il focus).
     /// </summary>
-    protected async Task CommitInputTextAsync()
+    protected override async Task CommitInputTextAsync()
     {
         // Text the user did not change is not re-parsed, so a blur alone changes nothing.
         if (_inputText == DisplayText)

@@ -329,16 +329,10 @@ public class DateRangePicker : RangePickerBase<DateTime>
         _inputText = e.Value?.ToString() ?? string.Empty;
     }
 
-    protected override async Task HandleInputBlurAsync(FocusEventArgs args)
-    {
-        await CommitInputTextAsync();
-        await base.HandleInputBlurAsync(args);
-    }
-
     /// <summary>
     /// Handles blur event to parse and apply the typed text.
     /// </summary>
-    protected async Task CommitInputTextAsync()
+    protected override async Task CommitInputTextAsync()
     {
         // Text the user did not change is not re-parsed, so a blur alone changes nothing.
         if (_inputText == FormatRange())

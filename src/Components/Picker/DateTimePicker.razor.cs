@@ -429,17 +429,11 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
         _inputText = e.Value?.ToString() ?? string.Empty;
     }
 
-    protected override async Task HandleInputBlurAsync(FocusEventArgs args)
-    {
-        await CommitInputTextAsync();
-        await base.HandleInputBlurAsync(args);
-    }
-
     /// <summary>
     /// Typed text is committed on blur, not on each keystroke. After a successful parse, the
     /// calendar and lists are realigned to the new value.
     /// </summary>
-    protected async Task CommitInputTextAsync()
+    protected override async Task CommitInputTextAsync()
     {
         // Text the user did not change is not re-parsed, so a blur alone keeps the time and seconds.
         if (_inputText == DisplayText) return;

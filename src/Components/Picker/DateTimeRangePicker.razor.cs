@@ -432,13 +432,7 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
         _inputText = e.Value?.ToString() ?? string.Empty;
     }
 
-    protected override async Task HandleInputBlurAsync(FocusEventArgs args)
-    {
-        await CommitInputTextAsync();
-        await base.HandleInputBlurAsync(args);
-    }
-
-    protected async Task CommitInputTextAsync()
+    protected override async Task CommitInputTextAsync()
     {
         // Text the user did not change is not re-parsed, so a blur alone changes nothing.
         if (_inputText == FormatRange())

@@ -371,8 +371,14 @@ public abstract class PickerBase<T> : InputComponentBase<T>, IAsyncDisposable
     protected virtual async Task HandleInputBlurAsync(FocusEventArgs args)
     {
         // Don't close immediately on blur to allow dropdown clicks
+        await CommitInputTextAsync();
         await OnBlur.InvokeAsync(args);
     }
+
+    /// <summary>
+    /// Applies the text typed in the input, before OnBlur; pickers with an editable input override it.
+    /// </summary>
+    protected virtual Task CommitInputTextAsync() => Task.CompletedTask;
 
     /// <summary>
     /// Silently returns when the module never loaded, leaving the popup open with no outside-click

@@ -461,12 +461,17 @@ public abstract class RangePickerBase<TValue> : RalvoVio.UI.Components.Base.Comp
     }
 
     /// <summary>
-    /// Does nothing, so blur never closes the popup; outside clicks handle closing.
+    /// Only applies the typed text, so blur never closes the popup; outside clicks handle closing.
     /// </summary>
     protected virtual Task HandleInputBlurAsync(FocusEventArgs args)
     {
-        return Task.CompletedTask;
+        return CommitInputTextAsync();
     }
+
+    /// <summary>
+    /// Applies the text typed in the input; pickers with an editable input override it.
+    /// </summary>
+    protected virtual Task CommitInputTextAsync() => Task.CompletedTask;
 
     private async Task SetupClickOutsideListenerAsync()
     {
