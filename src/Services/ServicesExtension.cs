@@ -5,8 +5,8 @@ namespace RalvoVio.UI.Services;
 public static class ServicesExtension
 {
     /// <summary>
-    /// All services are scoped, so each circuit or request gets its own theme, dialog, toast and
-    /// sidebar state.
+    /// The library's services are scoped, so each circuit or request gets its own theme, dialog,
+    /// toast and sidebar state; IHttpContextAccessor is the framework's singleton.
     /// </summary>
     public static IServiceCollection AddRalvoVioUIServices(this IServiceCollection services)
     {

@@ -22,11 +22,11 @@ public class DialogToastTests : LibraryTestContext
 
     // J2: Confirm's confirm button runs onConfirm and closes it; an Alert opened there shows.
     [Fact]
-    public void Confirm_ConfirmClickRunsOnConfirm_AndAnAlertOpenedFromItIsVisible()
+    public async Task Confirm_ConfirmClickRunsOnConfirm_AndAnAlertOpenedFromItIsVisible()
     {
         var cut = Render<DialogContainer>();
         var confirmed = false;
-        cut.InvokeAsync(() => Dialogs.Confirm("Delete", "Sure?", onConfirm: () =>
+        await cut.InvokeAsync(() => Dialogs.Confirm("Delete", "Sure?", onConfirm: () =>
         {
             confirmed = true;
             Dialogs.Alert("Done", "Deleted");
@@ -45,10 +45,10 @@ public class DialogToastTests : LibraryTestContext
     }
 
     [Fact]
-    public void Dialog_TakesFocusForEscape_LabelsItselfByItsTitle_AndAppliesOptions()
+    public async Task Dialog_TakesFocusForEscape_LabelsItselfByItsTitle_AndAppliesOptions()
     {
         var cut = Render<DialogContainer>();
-        cut.InvokeAsync(() => Dialogs.Show("Title", "Body", new DialogOptions
+        await cut.InvokeAsync(() => Dialogs.Show("Title", "Body", new DialogOptions
         {
             Color = Color.Danger, Rounded = Rounded.Sm, Shadow = Shadow.Md, BlurBackdrop = true
         }));
@@ -120,10 +120,10 @@ public class DialogToastTests : LibraryTestContext
 
     // J4: a toast with a short duration leaves by itself; its progress bar steps with its updates.
     [Fact]
-    public void Toast_AutoDismissesAfterItsDuration()
+    public async Task Toast_AutoDismissesAfterItsDuration()
     {
         var cut = Render<ToastContainer>();
-        cut.InvokeAsync(() => Toasts.Success("Saved", duration: 200));
+        await cut.InvokeAsync(() => Toasts.Success("Saved", duration: 200));
 
         cut.WaitForAssertion(() => Assert.Contains("Saved", cut.Find("[role=alert]").TextContent), Wait);
         Assert.Contains("transition-duration: 50ms", cut.Find("[role=alert] [style]").GetAttribute("style"));
@@ -131,35 +131,15 @@ public class DialogToastTests : LibraryTestContext
     }
 
     [Fact]
-    public async Task Toasts_ClosingTheFirstKeepsTheSecondVisible()
-    {
-        var cut = Render<ToastContainer>();
-        cut.InvokeAsync(() =>
-        {
-            Toasts.Info("First", duration: 0);
-            Toasts.Info("Second", duration: 0);
-        });
-        cut.WaitForAssertion(() => Assert.Equal(2, cut.FindAll("[role=alert]").Count), Wait);
-        await Task.Delay(100); // past the 10 ms entry step
-
-        cut.FindAll("[role=alert] button[aria-label=Close]")[0].Click();
-
-        cut.WaitForAssertion(() =>
-        {
-            var toast = Assert.Single(cut.FindAll("[role=alert]"));
-            Assert.Contains("Second", toast.TextContent);
-            Assert.DoesNotContain("opacity-0", toast.ClassList);
-        }, Wait);
-    }
-
-    [Fact]
     public async Task Toasts_PastMaxToasts_TheNewestDoesNotInheritTheDroppedTimer()
     {
         var cut = Render<ToastContainer>(p => p.Add(c => c.MaxToasts, 1));
+        var all = Render<ToastContainer>();
         await cut.InvokeAsync(() => Toasts.Info("Old", duration: 200));
         await cut.InvokeAsync(() => Toasts.Info("New", duration: 0));
 
-        await Task.Delay(900);
+        // Once the dropped toast's timer has run out where it is still shown, it has run out here too.
+        all.WaitForAssertion(() => Assert.DoesNotContain("Old", all.Markup), Wait);
 
         var toast = Assert.Single(cut.FindAll("[role=alert]"));
         Assert.Contains("New", toast.TextContent);

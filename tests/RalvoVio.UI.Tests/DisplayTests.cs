@@ -197,9 +197,15 @@ public class DisplayTests : LibraryTestContext
     }
 
     [Fact]
-    public void Loader_WithShowFalse_RendersNothing()
+    public void Loader_ShownIsALabelledStatusDrawingItsVariant_HiddenRendersNothing()
     {
-        var cut = Render<Loader>(p => p.Add(l => l.Show, false).Add(l => l.Text, "Loading"));
+        var cut = Render<Loader>(p => p.Add(l => l.Type, LoaderType.Dots).Add(l => l.Text, "Loading"));
+        var status = cut.Find("[role=status]");
+        Assert.Equal("Loading", status.GetAttribute("aria-label"));
+        Assert.Equal(3, status.QuerySelectorAll(".animate-bounce").Length);
+        Assert.Equal("Loading", status.QuerySelector("span")!.TextContent);
+
+        cut.Render(p => p.Add(l => l.Show, false));
         Assert.Equal("", cut.Markup.Trim());
     }
 

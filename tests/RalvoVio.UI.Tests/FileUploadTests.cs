@@ -35,6 +35,7 @@ public class FileUploadTests : LibraryTestContext
         var init = _module.VerifyInvoke("initializeFileUpload");
         Assert.Equal("dropzone-docs", init.Arguments[0]);
         Assert.Equal("docs", init.Arguments[1]);
+        Assert.Equal("INPUT", Assert.Single(cut.FindAll("#docs")).TagName);
         var zone = cut.Find("#dropzone-docs");
         Assert.Contains("Drop files here", zone.TextContent);
         Assert.Contains("PDF only", cut.Markup);

@@ -162,7 +162,7 @@ public class FormTests : LibraryTestContext
     }
 
     [Fact]
-    public void ValidationMessage_UpdatesOnNotifyValidationStateChangedAlone_DrawingTheIconTemplate()
+    public async Task ValidationMessage_UpdatesOnNotifyValidationStateChangedAlone_DrawingTheIconTemplate()
     {
         var person = new Person();
         var context = new EditContext(person);
@@ -181,7 +181,7 @@ public class FormTests : LibraryTestContext
 
         store.Add(() => person.Name, "Too short");
         store.Add(() => person.Name, "Not allowed");
-        cut.InvokeAsync(context.NotifyValidationStateChanged);
+        await cut.InvokeAsync(context.NotifyValidationStateChanged);
 
         Assert.Contains("Too short", cut.Markup);
         Assert.Contains("Not allowed", cut.Markup);

@@ -138,6 +138,19 @@ public class InputTests : LibraryTestContext
     });
 
     [Fact]
+    public void NumericInput_int_takes_a_negative_number_typed_over_it()
+    {
+        int bound = 7;
+        var cut = Render<NumericInput<int>>(p => p.Bind(x => x.Value, bound, v => bound = v, () => bound));
+
+        // The browser reports "" while the box holds just "-".
+        cut.Find("input").Input("");
+        Assert.Equal(7, bound);
+        cut.Find("input").Input("-3");
+        Assert.Equal(-3, bound);
+    }
+
+    [Fact]
     public void NumericInput_nullable_int_clears_to_null()
     {
         int? bound = 3;

@@ -26,7 +26,7 @@ public class PickerTests : LibraryTestContext
     internal static bool IsOpen<T>(IRenderedComponent<T> cut) where T : IComponent => cut.FindAll("div.z-50").Count == 1;
 
     [Fact]
-    public void DatePicker_FocusPickClearAndOutsideClick()
+    public async Task DatePicker_FocusPickClearAndOutsideClick()
     {
         var module = JSInterop.SetupModule("./_content/RalvoVio.UI/dropdown.js");
         module.Setup<string>("addClickOutsideListener", _ => true).SetResult("listener-1");
@@ -57,7 +57,7 @@ public class PickerTests : LibraryTestContext
 
         cut.Find("input").Click();
         Assert.True(IsOpen(cut));
-        cut.InvokeAsync(() => cut.Instance.OnClickOutside());
+        await cut.InvokeAsync(() => cut.Instance.OnClickOutside());
         Assert.False(IsOpen(cut));
         Assert.Equal(2, close);
     }
@@ -73,7 +73,9 @@ public class PickerTests : LibraryTestContext
             .Add(x => x.MaxDate, new DateTime(2024, 3, 31))
             .Add(x => x.OnBlur, _ => blur++));
 
+        // A parent re-render with the same value (as from OnFocus) keeps the text being typed.
         cut.Find("input").Input("10/03/2024");
+        cut.Render(p => p.Add(x => x.Value, value));
         cut.Find("input").Blur();
         Assert.Equal(new DateTime(2024, 3, 10), value);
         Assert.Equal(1, blur);

@@ -65,11 +65,14 @@ public class RangePickerTests : LibraryTestContext
     [Fact]
     public void DateRangePicker_TypedDashFormatCommitsAndOutOfRangeIsRefused()
     {
-        var cut = RenderMarch(p => p.Add(x => x.DateFormat, "yyyy-MM-dd").Add(x => x.MaxDate, new DateTime(2024, 3, 31)));
+        int focus = 0, blur = 0;
+        var cut = RenderMarch(p => p.Add(x => x.DateFormat, "yyyy-MM-dd").Add(x => x.MaxDate, new DateTime(2024, 3, 31))
+            .Add(x => x.OnFocus, _ => focus++).Add(x => x.OnBlur, _ => blur++));
 
         cut.Find("input").Focus();
         cut.Find("input").Blur();
         Assert.Empty(_ranges);
+        Assert.Equal((1, 1), (focus, blur));
 
         cut.Find("input").Input("2024-03-12 - 2024-03-08");
         cut.Find("input").Blur();
@@ -116,6 +119,23 @@ public class RangePickerTests : LibraryTestContext
     }
 
     [Fact]
+    public void DateTimeRangePicker_AfterClearTheNextDayIsTheStart()
+    {
+        var cut = Render<DateTimeRangePicker>(p => p
+            .Add(x => x.Start, new DateTime(2024, 3, 1, 8, 0, 0))
+            .Add(x => x.OnRangeChange, r => _ranges.Add(r)));
+
+        cut.Find("input").Focus();
+        ClickText(cut, "button", "4");
+        cut.Find("button.absolute").Click();
+        cut.Find("input").Focus();
+        ClickText(cut, "button", "11");
+
+        Assert.Equal(new DateTime(2024, 3, 11), cut.Instance.Start?.Date);
+        Assert.Null(cut.Instance.End);
+    }
+
+    [Fact]
     public void DateTimeRangePicker_BlurWithoutTypingAndTypedOutOfRange()
     {
         var cut = Render<DateTimeRangePicker>(p => p
@@ -142,7 +162,9 @@ public class RangePickerTests : LibraryTestContext
     public void TimeRangePicker_PickStartAndEnd()
     {
         var times = new List<(TimeSpan? Start, TimeSpan? End)>();
-        var cut = Render<TimeRangePicker>(p => p.Add(x => x.OnRangeChange, r => times.Add(r)));
+        int focus = 0, blur = 0;
+        var cut = Render<TimeRangePicker>(p => p.Add(x => x.OnRangeChange, r => times.Add(r))
+            .Add(x => x.OnFocus, _ => focus++).Add(x => x.OnBlur, _ => blur++));
 
         cut.Find("input").Focus();
         cut.Find("input").Click();
@@ -154,5 +176,7 @@ public class RangePickerTests : LibraryTestContext
         Assert.Equal((new TimeSpan(8, 0, 0), new TimeSpan(17, 30, 0)), times[^1]);
         Assert.Equal("08:00 - 17:30", cut.Find("input").GetAttribute("value"));
         Assert.False(IsOpen(cut));
+        cut.Find("input").Blur();
+        Assert.Equal((1, 1), (focus, blur));
     }
 }

@@ -17,14 +17,11 @@ namespace RalvoVio.UI.Components.Card
         [Parameter]
         public RenderFragment? ChildContent { get; set; }
 
-        /// <summary>
-        /// These are fixed gray classes with no dark variants, unlike CardBody and CardFooter.
-        /// </summary>
         private string ComputedClass =>
             new CssBuilder()
-                .AddClass("border-b border-gray-200")
+                .AddClass("border-b border-neutral-200 dark:border-neutral-700")
                 .AddClass("p-4")
-                .AddClass("font-semibold text-gray-900")
+                .AddClass("font-semibold text-neutral-900 dark:text-neutral-100")
                 .AddClass(Class)
                 .Build();
 

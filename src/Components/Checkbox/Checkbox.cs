@@ -467,39 +467,39 @@ namespace RalvoVio.UI.Components.Checkbox
             // Attributes from BuildCheckboxAttributes come after class and onclick; a key that
             // repeats one of these would take over.
             __builder.AddMultipleAttributes(5, BuildCheckboxAttributes());
-            __builder.AddAttribute(31, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnFocus.InvokeAsync(e)));
-            __builder.AddAttribute(32, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
+            __builder.AddAttribute(6, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnFocus.InvokeAsync(e)));
+            __builder.AddAttribute(7, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
 
             // Checkbox visual element
-            __builder.OpenElement(6, "div");
-            __builder.AddAttribute(7, "class", ComputedCheckboxClass);
+            __builder.OpenElement(8, "div");
+            __builder.AddAttribute(9, "class", ComputedCheckboxClass);
 
             // Checkmark or indeterminate icon
             if (Indeterminate == true)
             {
                 // Indeterminate is checked before DisplayValue, so the dash icon replaces the
                 // checkmark even when the value is true.
-                __builder.OpenElement(8, "svg");
-                __builder.AddAttribute(9, "class", ComputedCheckmarkClass);
-                __builder.AddAttribute(10, "viewBox", "0 0 16 16");
-                __builder.AddAttribute(11, "fill", "none");
-                __builder.AddAttribute(12, "stroke", "currentColor");
-                __builder.AddAttribute(13, "stroke-width", "2");
-                __builder.AddAttribute(14, "stroke-linecap", "round");
-                __builder.AddMarkupContent(15, "<line x1=\"4\" y1=\"8\" x2=\"12\" y2=\"8\"></line>");
+                __builder.OpenElement(10, "svg");
+                __builder.AddAttribute(11, "class", ComputedCheckmarkClass);
+                __builder.AddAttribute(12, "viewBox", "0 0 16 16");
+                __builder.AddAttribute(13, "fill", "none");
+                __builder.AddAttribute(14, "stroke", "currentColor");
+                __builder.AddAttribute(15, "stroke-width", "2");
+                __builder.AddAttribute(16, "stroke-linecap", "round");
+                __builder.AddMarkupContent(17, "<line x1=\"4\" y1=\"8\" x2=\"12\" y2=\"8\"></line>");
                 __builder.CloseElement();
             }
             else if (DisplayValue)
             {
-                __builder.OpenElement(16, "svg");
-                __builder.AddAttribute(17, "class", ComputedCheckmarkClass);
-                __builder.AddAttribute(18, "viewBox", "0 0 16 16");
-                __builder.AddAttribute(19, "fill", "none");
-                __builder.AddAttribute(20, "stroke", "currentColor");
-                __builder.AddAttribute(21, "stroke-width", "2.5");
-                __builder.AddAttribute(22, "stroke-linecap", "round");
-                __builder.AddAttribute(23, "stroke-linejoin", "round");
-                __builder.AddMarkupContent(24, "<polyline points=\"3,8 6,11 13,4\"></polyline>");
+                __builder.OpenElement(18, "svg");
+                __builder.AddAttribute(19, "class", ComputedCheckmarkClass);
+                __builder.AddAttribute(20, "viewBox", "0 0 16 16");
+                __builder.AddAttribute(21, "fill", "none");
+                __builder.AddAttribute(22, "stroke", "currentColor");
+                __builder.AddAttribute(23, "stroke-width", "2.5");
+                __builder.AddAttribute(24, "stroke-linecap", "round");
+                __builder.AddAttribute(25, "stroke-linejoin", "round");
+                __builder.AddMarkupContent(26, "<polyline points=\"3,8 6,11 13,4\"></polyline>");
                 __builder.CloseElement();
             }
 
@@ -508,24 +508,24 @@ namespace RalvoVio.UI.Components.Checkbox
             // Label
             if ((ShowLabel && !string.IsNullOrWhiteSpace(Label)) || LabelContent != null)
             {
-                __builder.OpenElement(25, "div");
-                __builder.AddAttribute(26, "class", ComputedLabelClass);
+                __builder.OpenElement(27, "div");
+                __builder.AddAttribute(28, "class", ComputedLabelClass);
 
                 if (LabelContent != null)
                 {
-                    __builder.AddContent(27, LabelContent);
+                    __builder.AddContent(29, LabelContent);
                 }
                 else
                 {
-                    __builder.OpenElement(28, "span");
-                    __builder.AddContent(29, Label);
+                    __builder.OpenElement(30, "span");
+                    __builder.AddContent(31, Label);
                     __builder.CloseElement();
 
                     // The required asterisk only appears with the plain text label, never with
                     // custom LabelContent.
                     if (Required)
                     {
-                        __builder.AddMarkupContent(30, "<span class=\"text-error-600 ml-0.5\">*</span>");
+                        __builder.AddMarkupContent(32, "<span class=\"text-error-600 ml-0.5\">*</span>");
                     }
                 }
 

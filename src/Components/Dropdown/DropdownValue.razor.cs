@@ -681,7 +681,6 @@ public class DropdownValue<TItem, TValue> : InputComponentBase<TValue>, IAsyncDi
         // Container
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", ComputedContainerClass);
-        builder.AddAttribute(2, "id", Id);
         // The outer container, not the trigger, is the region handed to the click-outside
         // listener. The trigger and the menu are both inside it, so clicks on either never count
         // as outside.
@@ -689,90 +688,90 @@ public class DropdownValue<TItem, TValue> : InputComponentBase<TValue>, IAsyncDi
 
         if (!string.IsNullOrWhiteSpace(Label))
         {
-            builder.OpenComponent<Form.Label>(82);
-            builder.AddComponentParameter(83, "For", InputId);
-            builder.AddComponentParameter(84, "Text", Label);
-            builder.AddComponentParameter(85, "Required", Required);
-            builder.AddComponentParameter(86, "FontWeight", LabelFontWeight);
-            builder.AddComponentParameter(87, "TextTransform", LabelTextTransform);
-            builder.AddComponentParameter(88, "Class", "mb-1.5");
+            builder.OpenComponent<Form.Label>(4);
+            builder.AddComponentParameter(5, "For", InputId);
+            builder.AddComponentParameter(6, "Text", Label);
+            builder.AddComponentParameter(7, "Required", Required);
+            builder.AddComponentParameter(8, "FontWeight", LabelFontWeight);
+            builder.AddComponentParameter(9, "TextTransform", LabelTextTransform);
+            builder.AddComponentParameter(10, "Class", "mb-1.5");
             builder.CloseComponent();
         }
 
-        builder.OpenElement(4, "div");
-        builder.AddAttribute(5, "class", "relative");
+        builder.OpenElement(11, "div");
+        builder.AddAttribute(12, "class", "relative");
 
         // Trigger button
-        builder.OpenElement(6, "button");
-        builder.AddAttribute(7, "type", "button");
-        builder.AddAttribute(89, "id", InputId);
-        builder.AddAttribute(8, "class", ComputedTriggerClass);
-        builder.AddAttribute(9, "disabled", Disabled || ReadOnly || IsDisplayOnly);
-        builder.AddAttribute(10, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleDropdownAsync));
-        builder.AddEventStopPropagationAttribute(11, "onclick", true);
-        builder.AddAttribute(12, "aria-haspopup", "true");
-        builder.AddAttribute(13, "aria-expanded", IsOpen ? "true" : "false");
-        builder.AddAttribute(14, "aria-label", AriaLabel ?? "Menu dropdown");
-        builder.AddElementReferenceCapture(15, element => _triggerRef = element);
+        builder.OpenElement(13, "button");
+        builder.AddAttribute(14, "type", "button");
+        builder.AddAttribute(15, "id", InputId);
+        builder.AddAttribute(16, "class", ComputedTriggerClass);
+        builder.AddAttribute(17, "disabled", Disabled || ReadOnly || IsDisplayOnly);
+        builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleDropdownAsync));
+        builder.AddEventStopPropagationAttribute(19, "onclick", true);
+        builder.AddAttribute(20, "aria-haspopup", "true");
+        builder.AddAttribute(21, "aria-expanded", IsOpen ? "true" : "false");
+        builder.AddAttribute(22, "aria-label", AriaLabel ?? "Menu dropdown");
+        builder.AddElementReferenceCapture(23, element => _triggerRef = element);
 
         // TriggerContent replaces the whole trigger body, including the validation icon and the
         // chevron.
         if (TriggerContent != null)
         {
-            builder.AddContent(16, TriggerContent);
+            builder.AddContent(24, TriggerContent);
         }
         else
         {
             if (!string.IsNullOrEmpty(Text))
             {
-                builder.OpenElement(17, "span");
-                builder.AddAttribute(18, "class", "flex-1 min-w-0 truncate text-left text-neutral-900 dark:text-neutral-100");
-                builder.AddContent(19, Text);
+                builder.OpenElement(25, "span");
+                builder.AddAttribute(26, "class", "flex-1 min-w-0 truncate text-left text-neutral-900 dark:text-neutral-100");
+                builder.AddContent(27, Text);
                 builder.CloseElement();
             }
             else if (CurrentValue != null && SelectedItem != null)
             {
                 if (SelectedItemTemplate != null)
                 {
-                    builder.AddContent(20, SelectedItemTemplate(SelectedItem));
+                    builder.AddContent(28, SelectedItemTemplate(SelectedItem));
                 }
                 else
                 {
-                    builder.OpenElement(21, "span");
-                    builder.AddAttribute(22, "class", "flex-1 min-w-0 truncate text-left text-neutral-900 dark:text-neutral-100");
-                    builder.AddContent(23, GetItemText(SelectedItem));
+                    builder.OpenElement(29, "span");
+                    builder.AddAttribute(30, "class", "flex-1 min-w-0 truncate text-left text-neutral-900 dark:text-neutral-100");
+                    builder.AddContent(31, GetItemText(SelectedItem));
                     builder.CloseElement();
                 }
             }
             else
             {
-                builder.OpenElement(24, "span");
-                builder.AddAttribute(25, "class", "flex-1 min-w-0 truncate text-left text-neutral-500 dark:text-neutral-400");
+                builder.OpenElement(32, "span");
+                builder.AddAttribute(33, "class", "flex-1 min-w-0 truncate text-left text-neutral-500 dark:text-neutral-400");
                 // This uses the same fallback chain as DisplayText and must stay in step with it.
-                builder.AddContent(26, TriggerText ?? Placeholder ?? "Seleziona");
+                builder.AddContent(34, TriggerText ?? Placeholder ?? "Seleziona");
                 builder.CloseElement();
             }
 
             // Validation icon
             if (ShowValidationIcon && ShouldShowValidationState)
             {
-                builder.OpenElement(27, "span");
-                builder.AddAttribute(28, "class", GetDropdownValidationIconClasses(IsValid));
-                builder.OpenComponent<Icon.Icon>(29);
-                builder.AddComponentParameter(30, "Name", IsValid ? IconName.CheckCircle : IconName.XCircle);
-                builder.AddComponentParameter(31, "Size", Size.Sm);
+                builder.OpenElement(35, "span");
+                builder.AddAttribute(36, "class", GetDropdownValidationIconClasses(IsValid));
+                builder.OpenComponent<Icon.Icon>(37);
+                builder.AddComponentParameter(38, "Name", IsValid ? IconName.CheckCircle : IconName.XCircle);
+                builder.AddComponentParameter(39, "Size", Size.Sm);
                 builder.CloseComponent();
                 builder.CloseElement();
             }
 
             // Chevron
-            builder.OpenElement(32, "svg");
-            builder.AddAttribute(33, "class", ComputedChevronClass);
-            builder.AddAttribute(34, "fill", "none");
-            builder.AddAttribute(35, "stroke", "currentColor");
-            builder.AddAttribute(36, "viewBox", "0 0 24 24");
-            builder.AddAttribute(37, "aria-hidden", "true");
-            builder.AddMarkupContent(38, "<path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M19 9l-7 7-7-7\"></path>");
+            builder.OpenElement(40, "svg");
+            builder.AddAttribute(41, "class", ComputedChevronClass);
+            builder.AddAttribute(42, "fill", "none");
+            builder.AddAttribute(43, "stroke", "currentColor");
+            builder.AddAttribute(44, "viewBox", "0 0 24 24");
+            builder.AddAttribute(45, "aria-hidden", "true");
+            builder.AddMarkupContent(46, "<path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M19 9l-7 7-7-7\"></path>");
             builder.CloseElement();
         }
 
@@ -782,28 +781,28 @@ public class DropdownValue<TItem, TValue> : InputComponentBase<TValue>, IAsyncDi
         // Menu
         if (IsOpen)
         {
-            builder.OpenElement(39, "div");
-            builder.AddAttribute(40, "class", ComputedMenuClass);
-            builder.AddAttribute(41, "style", ComputedMenuStyle);
-            builder.AddEventStopPropagationAttribute(42, "onclick", true);
+            builder.OpenElement(47, "div");
+            builder.AddAttribute(48, "class", ComputedMenuClass);
+            builder.AddAttribute(49, "style", ComputedMenuStyle);
+            builder.AddEventStopPropagationAttribute(50, "onclick", true);
 
             if (Searchable)
             {
-                builder.OpenElement(43, "div");
-                builder.AddAttribute(44, "class", "px-2 py-2 border-b border-neutral-200 dark:border-neutral-700");
-                builder.OpenElement(45, "input");
-                builder.AddAttribute(46, "type", "text");
+                builder.OpenElement(51, "div");
+                builder.AddAttribute(52, "class", "px-2 py-2 border-b border-neutral-200 dark:border-neutral-700");
+                builder.OpenElement(53, "input");
+                builder.AddAttribute(54, "type", "text");
                 // Written from _searchText, which is cleared on each open, so a previous filter
                 // never carries over.
-                builder.AddAttribute(47, "value", _searchText);
-                builder.AddAttribute(48, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, OnSearchInput));
-                builder.AddEventStopPropagationAttribute(49, "oninput", true);
+                builder.AddAttribute(55, "value", _searchText);
+                builder.AddAttribute(56, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, OnSearchInput));
+                builder.AddEventStopPropagationAttribute(57, "oninput", true);
                 // Stopping mousedown here keeps a press in the search field from reaching the
                 // ancestor handlers.
-                builder.AddEventStopPropagationAttribute(50, "onmousedown", true);
-                builder.AddAttribute(51, "placeholder", SearchPlaceholder);
-                builder.AddAttribute(52, "class", "w-full px-3 py-1.5 text-sm bg-white dark:bg-neutral-900 border border-neutral-300 dark:border-neutral-600 rounded focus:outline-none focus:ring-1 focus:ring-primary-500 focus:border-primary-500");
-                builder.AddElementReferenceCapture(53, element => _searchInputRef = element);
+                builder.AddEventStopPropagationAttribute(58, "onmousedown", true);
+                builder.AddAttribute(59, "placeholder", SearchPlaceholder);
+                builder.AddAttribute(60, "class", "w-full px-3 py-1.5 text-sm bg-white dark:bg-neutral-900 border border-neutral-300 dark:border-neutral-600 rounded focus:outline-none focus:ring-1 focus:ring-primary-500 focus:border-primary-500");
+                builder.AddElementReferenceCapture(61, element => _searchInputRef = element);
                 builder.CloseElement();
                 builder.CloseElement();
             }
@@ -818,15 +817,15 @@ public class DropdownValue<TItem, TValue> : InputComponentBase<TValue>, IAsyncDi
                     // divider.
                     if (IsItemDivider(item))
                     {
-                        builder.OpenElement(54, "div");
-                        builder.AddAttribute(55, "class", GetItemClass(item));
+                        builder.OpenElement(62, "div");
+                        builder.AddAttribute(63, "class", GetItemClass(item));
                         builder.CloseElement();
                     }
                     else if (IsItemHeader(item))
                     {
-                        builder.OpenElement(56, "div");
-                        builder.AddAttribute(57, "class", GetItemClass(item));
-                        builder.AddContent(58, GetItemText(item));
+                        builder.OpenElement(64, "div");
+                        builder.AddAttribute(65, "class", GetItemClass(item));
+                        builder.AddContent(66, GetItemText(item));
                         builder.CloseElement();
                     }
                     else
@@ -836,26 +835,26 @@ public class DropdownValue<TItem, TValue> : InputComponentBase<TValue>, IAsyncDi
                         var template = GetItemTemplate(item);
                         if (template != null)
                         {
-                            builder.OpenElement(59, "div");
-                            builder.AddAttribute(60, "class", GetItemClass(item));
+                            builder.OpenElement(67, "div");
+                            builder.AddAttribute(68, "class", GetItemClass(item));
                             // Selection fires on mousedown, not click. PreventDefault keeps the
                             // mousedown from moving focus off the search input, and
                             // StopPropagation keeps ancestor handlers from also receiving it.
-                            builder.AddAttribute(61, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleItemClickAsync(item)));
-                            builder.AddEventPreventDefaultAttribute(62, "onmousedown", true);
-                            builder.AddEventStopPropagationAttribute(63, "onmousedown", true);
-                            builder.AddContent(64, template);
+                            builder.AddAttribute(69, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleItemClickAsync(item)));
+                            builder.AddEventPreventDefaultAttribute(70, "onmousedown", true);
+                            builder.AddEventStopPropagationAttribute(71, "onmousedown", true);
+                            builder.AddContent(72, template);
                             builder.CloseElement();
                         }
                         else
                         {
-                            builder.OpenElement(65, "div");
-                            builder.AddAttribute(66, "class", GetItemClass(item));
+                            builder.OpenElement(73, "div");
+                            builder.AddAttribute(74, "class", GetItemClass(item));
                             // Same mousedown handling as template items: prevent the focus change,
                             // stop propagation, then select.
-                            builder.AddAttribute(67, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleItemClickAsync(item)));
-                            builder.AddEventPreventDefaultAttribute(68, "onmousedown", true);
-                            builder.AddEventStopPropagationAttribute(69, "onmousedown", true);
+                            builder.AddAttribute(75, "onmousedown", EventCallback.Factory.Create<MouseEventArgs>(this, () => HandleItemClickAsync(item)));
+                            builder.AddEventPreventDefaultAttribute(76, "onmousedown", true);
+                            builder.AddEventStopPropagationAttribute(77, "onmousedown", true);
 
                             var iconFragment = GetItemIconFragment(item);
                             var icon = GetItemIcon(item);
@@ -863,27 +862,27 @@ public class DropdownValue<TItem, TValue> : InputComponentBase<TValue>, IAsyncDi
                             // non-null. A blank icon string renders nothing.
                             if (iconFragment != null)
                             {
-                                builder.OpenElement(70, "span");
-                                builder.AddAttribute(71, "class", "flex-shrink-0");
-                                builder.AddContent(72, iconFragment);
+                                builder.OpenElement(78, "span");
+                                builder.AddAttribute(79, "class", "flex-shrink-0");
+                                builder.AddContent(80, iconFragment);
                                 builder.CloseElement();
                             }
                             else if (!string.IsNullOrWhiteSpace(icon))
                             {
-                                builder.OpenElement(73, "span");
-                                builder.AddAttribute(74, "class", "flex-shrink-0");
-                                builder.AddContent(75, icon);
+                                builder.OpenElement(81, "span");
+                                builder.AddAttribute(82, "class", "flex-shrink-0");
+                                builder.AddContent(83, icon);
                                 builder.CloseElement();
                             }
 
-                            builder.OpenElement(76, "span");
-                            builder.AddAttribute(77, "class", "flex-1");
-                            builder.AddContent(78, GetItemText(item));
+                            builder.OpenElement(84, "span");
+                            builder.AddAttribute(85, "class", "flex-1");
+                            builder.AddContent(86, GetItemText(item));
                             builder.CloseElement();
 
                             if (IsItemSelected(item))
                             {
-                                builder.AddMarkupContent(79, "<svg class=\"w-4 h-4 flex-shrink-0\" fill=\"currentColor\" viewBox=\"0 0 20 20\"><path fill-rule=\"evenodd\" d=\"M16.707 5.293a1 1 0 010 1.414l-8 8a1 1 0 01-1.414 0l-4-4a1 1 0 011.414-1.414L8 12.586l7.293-7.293a1 1 0 011.414 0z\" clip-rule=\"evenodd\"></path></svg>");
+                                builder.AddMarkupContent(87, "<svg class=\"w-4 h-4 flex-shrink-0\" fill=\"currentColor\" viewBox=\"0 0 20 20\"><path fill-rule=\"evenodd\" d=\"M16.707 5.293a1 1 0 010 1.414l-8 8a1 1 0 01-1.414 0l-4-4a1 1 0 011.414-1.414L8 12.586l7.293-7.293a1 1 0 011.414 0z\" clip-rule=\"evenodd\"></path></svg>");
                             }
 
                             builder.CloseElement();
@@ -893,14 +892,14 @@ public class DropdownValue<TItem, TValue> : InputComponentBase<TValue>, IAsyncDi
             }
             else if (Searchable && !string.IsNullOrWhiteSpace(_searchText))
             {
-                builder.AddMarkupContent(80, "<div class=\"px-4 py-3 text-sm text-neutral-500 dark:text-neutral-400 text-center\">Nessun risultato trovato</div>");
+                builder.AddMarkupContent(88, "<div class=\"px-4 py-3 text-sm text-neutral-500 dark:text-neutral-400 text-center\">Nessun risultato trovato</div>");
             }
 
             if (ChildContent != null)
             {
                 // ChildContent comes after the items inside the scrolling menu, so it is subject
                 // to the same max-height.
-                builder.AddContent(81, ChildContent);
+                builder.AddContent(89, ChildContent);
             }
 
             builder.CloseElement();

@@ -486,11 +486,6 @@ namespace RalvoVio.UI.Components.FileUpload
                 ["role"] = "region"
             };
 
-            // The id attribute is added only for an explicit Id. A generated id is used only by
-            // the input.
-            if (!string.IsNullOrWhiteSpace(Id))
-                dict["id"] = Id;
-
             // AriaLabel takes priority over Label. Attributes from BuildAriaAttributes are applied
             // last and overwrite matching keys.
             if (!string.IsNullOrWhiteSpace(AriaLabel))
@@ -534,86 +529,86 @@ namespace RalvoVio.UI.Components.FileUpload
             builder.CloseComponent();
 
             builder.OpenElement(15, "div");
-            builder.AddAttribute(52, "id", _dropZoneId);
-            builder.AddAttribute(53, "class", ComputedDropZoneClass);
+            builder.AddAttribute(16, "id", _dropZoneId);
+            builder.AddAttribute(17, "class", ComputedDropZoneClass);
 
             if (UploadIconContent != null)
             {
-                builder.AddContent(54, UploadIconContent);
+                builder.AddContent(18, UploadIconContent);
             }
             else
             {
-                builder.OpenElement(55, "svg");
-                builder.AddAttribute(56, "class", ComputedIconClass);
-                builder.AddAttribute(57, "fill", "none");
-                builder.AddAttribute(58, "stroke", "currentColor");
-                builder.AddAttribute(59, "viewBox", "0 0 24 24");
-                builder.AddMarkupContent(60, "<path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M7 16a4 4 0 01-.88-7.903A5 5 0 1115.9 6L16 6a5 5 0 011 9.9M15 13l-3-3m0 0l-3 3m3-3v12\"></path>");
+                builder.OpenElement(19, "svg");
+                builder.AddAttribute(20, "class", ComputedIconClass);
+                builder.AddAttribute(21, "fill", "none");
+                builder.AddAttribute(22, "stroke", "currentColor");
+                builder.AddAttribute(23, "viewBox", "0 0 24 24");
+                builder.AddMarkupContent(24, "<path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M7 16a4 4 0 01-.88-7.903A5 5 0 1115.9 6L16 6a5 5 0 011 9.9M15 13l-3-3m0 0l-3 3m3-3v12\"></path>");
                 builder.CloseElement();
             }
 
             if (!string.IsNullOrWhiteSpace(DropText))
             {
-                builder.OpenElement(61, "p");
-                builder.AddAttribute(62, "class", "mt-2 mb-3 text-sm text-center text-neutral-600 dark:text-neutral-400");
-                builder.AddContent(63, DropText);
+                builder.OpenElement(25, "p");
+                builder.AddAttribute(26, "class", "mt-2 mb-3 text-sm text-center text-neutral-600 dark:text-neutral-400");
+                builder.AddContent(27, DropText);
                 builder.CloseElement();
             }
 
-            builder.OpenElement(16, "button");
-            builder.AddAttribute(17, "type", "button");
-            builder.AddAttribute(18, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, TriggerFileInput));
-            builder.AddAttribute(19, "disabled", Disabled || ReadOnly);
-            builder.AddAttribute(20, "class", "w-full inline-flex items-center justify-center gap-2 text-sm px-4 py-2 h-10 border rounded-lg transition-all focus:ring-1 focus:outline-none "
+            builder.OpenElement(28, "button");
+            builder.AddAttribute(29, "type", "button");
+            builder.AddAttribute(30, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, TriggerFileInput));
+            builder.AddAttribute(31, "disabled", Disabled || ReadOnly);
+            builder.AddAttribute(32, "class", "w-full inline-flex items-center justify-center gap-2 text-sm px-4 py-2 h-10 border rounded-lg transition-all focus:ring-1 focus:outline-none "
                 + (Disabled
                     ? "border-neutral-200 bg-neutral-100 text-neutral-400 cursor-not-allowed dark:border-neutral-800 dark:bg-neutral-900 dark:text-neutral-600"
                     : "border-primary-600 bg-primary-600 text-white hover:bg-primary-700 active:bg-primary-800 focus:ring-primary-500 dark:bg-primary-600 dark:hover:bg-primary-700 dark:active:bg-primary-800"));
-            builder.AddMarkupContent(21, "<svg class=\"h-5 w-5\" fill=\"none\" stroke=\"currentColor\" viewBox=\"0 0 24 24\"><path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M7 16a4 4 0 01-.88-7.903A5 5 0 1115.9 6L16 6a5 5 0 011 9.9M15 13l-3-3m0 0l-3 3m3-3v12\"></path></svg>");
-            builder.OpenElement(22, "span");
-            builder.AddContent(23, Multiple ? "Seleziona file" : "Seleziona file");
+            builder.AddMarkupContent(33, "<svg class=\"h-5 w-5\" fill=\"none\" stroke=\"currentColor\" viewBox=\"0 0 24 24\"><path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M7 16a4 4 0 01-.88-7.903A5 5 0 1115.9 6L16 6a5 5 0 011 9.9M15 13l-3-3m0 0l-3 3m3-3v12\"></path></svg>");
+            builder.OpenElement(34, "span");
+            builder.AddContent(35, Multiple ? "Seleziona file" : "Seleziona file");
             builder.CloseElement();
             builder.CloseElement();
 
             if (!string.IsNullOrWhiteSpace(HintText))
             {
-                builder.OpenElement(24, "p");
-                builder.AddAttribute(25, "class", "mt-1.5 text-xs text-neutral-500 dark:text-neutral-400");
-                builder.AddContent(26, HintText);
+                builder.OpenElement(36, "p");
+                builder.AddAttribute(37, "class", "mt-1.5 text-xs text-neutral-500 dark:text-neutral-400");
+                builder.AddContent(38, HintText);
                 builder.CloseElement();
             }
 
             if (UploadedFiles.Any())
             {
-                builder.OpenElement(27, "div");
-                builder.AddAttribute(28, "class", "mt-3 space-y-2");
+                builder.OpenElement(39, "div");
+                builder.AddAttribute(40, "class", "mt-3 space-y-2");
 
                 foreach (var file in UploadedFiles)
                 {
-                    builder.OpenElement(29, "div");
-                    builder.AddAttribute(30, "class", "flex items-center gap-2 px-3 py-2 bg-neutral-50 dark:bg-neutral-800 rounded-lg border border-neutral-200 dark:border-neutral-700");
+                    builder.OpenElement(41, "div");
+                    builder.AddAttribute(42, "class", "flex items-center gap-2 px-3 py-2 bg-neutral-50 dark:bg-neutral-800 rounded-lg border border-neutral-200 dark:border-neutral-700");
 
                     var preview = ShowPreview && IsImageFile(file) ? GetFilePreview(file) : string.Empty;
                     if (!string.IsNullOrEmpty(preview))
                     {
-                        builder.OpenElement(64, "img");
-                        builder.AddAttribute(65, "src", preview);
-                        builder.AddAttribute(66, "alt", file.Name);
-                        builder.AddAttribute(67, "class", "h-10 w-10 flex-shrink-0 rounded object-cover");
+                        builder.OpenElement(43, "img");
+                        builder.AddAttribute(44, "src", preview);
+                        builder.AddAttribute(45, "alt", file.Name);
+                        builder.AddAttribute(46, "class", "h-10 w-10 flex-shrink-0 rounded object-cover");
                         builder.CloseElement();
                     }
 
-                    builder.OpenElement(31, "div");
-                    builder.AddAttribute(32, "class", "flex-1 min-w-0");
-                    builder.OpenElement(33, "p");
-                    builder.AddAttribute(34, "class", "text-sm font-medium text-neutral-900 dark:text-neutral-100 truncate");
-                    builder.AddContent(35, file.Name);
+                    builder.OpenElement(47, "div");
+                    builder.AddAttribute(48, "class", "flex-1 min-w-0");
+                    builder.OpenElement(49, "p");
+                    builder.AddAttribute(50, "class", "text-sm font-medium text-neutral-900 dark:text-neutral-100 truncate");
+                    builder.AddContent(51, file.Name);
                     builder.CloseElement();
 
                     if (!string.IsNullOrWhiteSpace(file.ErrorMessage))
                     {
-                        builder.OpenElement(36, "p");
-                        builder.AddAttribute(37, "class", "text-xs text-error-600 truncate");
-                        builder.AddContent(38, file.ErrorMessage);
+                        builder.OpenElement(52, "p");
+                        builder.AddAttribute(53, "class", "text-xs text-error-600 truncate");
+                        builder.AddContent(54, file.ErrorMessage);
                         builder.CloseElement();
                     }
                     builder.CloseElement();
@@ -622,21 +617,21 @@ namespace RalvoVio.UI.Components.FileUpload
                     // button; a file that failed a check never progresses, so it keeps the button.
                     if (ShowProgress && file.UploadProgress < 100 && string.IsNullOrWhiteSpace(file.ErrorMessage))
                     {
-                        builder.OpenElement(39, "div");
-                        builder.AddAttribute(40, "class", "flex-shrink-0 text-xs text-neutral-500 dark:text-neutral-400");
-                        builder.AddContent(41, file.UploadProgress);
-                        builder.AddMarkupContent(42, "%");
+                        builder.OpenElement(55, "div");
+                        builder.AddAttribute(56, "class", "flex-shrink-0 text-xs text-neutral-500 dark:text-neutral-400");
+                        builder.AddContent(57, file.UploadProgress);
+                        builder.AddMarkupContent(58, "%");
                         builder.CloseElement();
                     }
                     else if (!Disabled && !ReadOnly)
                     {
-                        builder.OpenElement(43, "button");
-                        builder.AddAttribute(44, "type", "button");
-                        builder.AddAttribute(45, "class", "flex-shrink-0 p-1 text-neutral-500 dark:text-neutral-400 hover:text-error-600 dark:hover:text-error-500 rounded transition-colors");
-                        builder.AddAttribute(46, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RemoveFile(file)));
+                        builder.OpenElement(59, "button");
+                        builder.AddAttribute(60, "type", "button");
+                        builder.AddAttribute(61, "class", "flex-shrink-0 p-1 text-neutral-500 dark:text-neutral-400 hover:text-error-600 dark:hover:text-error-500 rounded transition-colors");
+                        builder.AddAttribute(62, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RemoveFile(file)));
                         // Keeps the remove click from reaching click handlers on ancestors.
-                        builder.AddEventStopPropagationAttribute(47, "onclick", true);
-                        builder.AddMarkupContent(48, "<svg class=\"h-4 w-4\" fill=\"none\" stroke=\"currentColor\" viewBox=\"0 0 24 24\"><path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M6 18L18 6M6 6l12 12\"></path></svg>");
+                        builder.AddEventStopPropagationAttribute(63, "onclick", true);
+                        builder.AddMarkupContent(64, "<svg class=\"h-4 w-4\" fill=\"none\" stroke=\"currentColor\" viewBox=\"0 0 24 24\"><path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M6 18L18 6M6 6l12 12\"></path></svg>");
                         builder.CloseElement();
                     }
 
@@ -650,17 +645,17 @@ namespace RalvoVio.UI.Components.FileUpload
 
             if (!string.IsNullOrWhiteSpace(HelperText))
             {
-                builder.OpenElement(68, "p");
-                builder.AddAttribute(69, "class", ComputedHelperClass);
-                builder.AddContent(70, HelperText);
+                builder.OpenElement(65, "p");
+                builder.AddAttribute(66, "class", ComputedHelperClass);
+                builder.AddContent(67, HelperText);
                 builder.CloseElement();
             }
 
             if (!string.IsNullOrWhiteSpace(ErrorMessage))
             {
-                builder.OpenElement(49, "div");
-                builder.AddAttribute(50, "class", ComputedErrorClass);
-                builder.AddContent(51, ErrorMessage);
+                builder.OpenElement(68, "div");
+                builder.AddAttribute(69, "class", ComputedErrorClass);
+                builder.AddContent(70, ErrorMessage);
                 builder.CloseElement();
             }
 

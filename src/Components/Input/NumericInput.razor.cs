@@ -430,6 +430,10 @@ public partial class NumericInput<TValue> : InputComponentBase<TValue>
 
         if (string.IsNullOrWhiteSpace(stringValue))
         {
+            // The box also reports "" while it holds a partial number such as "-", so a
+            // non-nullable value is left alone; a nullable one is cleared.
+            if (default(TValue) != null)
+                return;
             // In uncontrolled mode, InternalValue holds the value; otherwise the text goes through
             // CurrentValueAsString so the base class parses it and raises ValueChanged.
             if (IsUncontrolled)
@@ -440,7 +444,7 @@ public partial class NumericInput<TValue> : InputComponentBase<TValue>
             {
                 CurrentValueAsString = string.Empty;
             }
-            // Clearing the field still raises OnChange, with default(TValue).
+            // Clearing the field still raises OnChange, with null.
             await OnChange.InvokeAsync(default(TValue));
             return;
         }

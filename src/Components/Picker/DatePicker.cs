@@ -110,7 +110,10 @@ public class DatePicker<TValue> : PickerBase<TValue>
     protected override void OnParametersSet()
     {
         base.OnParametersSet();
-        SyncInputText();
+        // Only a changed value or Text re-syncs, so a parent re-render keeps text typed but not
+        // yet committed by blur.
+        if (DisplayText != _syncedText)
+            SyncInputText();
     }
 
     // ============================================
@@ -459,11 +462,12 @@ public class DatePicker<TValue> : PickerBase<TValue>
     /// </summary>
     private void SyncInputText()
     {
-        // This runs on every parameter update as well as at init. It replaces whatever text is in
-        // the input with the display-only Text, the formatted current value, or empty text when
-        // there is no value.
-        _inputText = DisplayText;
+        // It replaces whatever text is in the input with the display-only Text, the formatted
+        // current value, or empty text when there is no value.
+        _inputText = _syncedText = DisplayText;
     }
+
+    private string? _syncedText;
 
     /// <summary>
     /// Gestisce il cambiamento del testo nell'input.
@@ -607,7 +611,6 @@ public class DatePicker<TValue> : PickerBase<TValue>
         // are harmless.
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", ComputedContainerClass);
-        builder.AddAttribute(2, "id", Id);
         // Stores the container element reference in the base class on each render.
         builder.AddElementReferenceCapture(3, element => ContainerRef = element);
 
@@ -653,34 +656,34 @@ public class DatePicker<TValue> : PickerBase<TValue>
         builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenDropdownAsync));
         builder.AddAttribute(25, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleInputChange));
         builder.AddAttribute(26, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputFocusAsync));
-        builder.AddAttribute(26, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputBlurAsync));
+        builder.AddAttribute(27, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputBlurAsync));
         // Keeps a click in the input from reaching ancestor elements. The same rule applies to
         // every dropdown button below, so interacting inside the dropdown does not bubble out of
         // it.
-        builder.AddEventStopPropagationAttribute(27, "onclick", true);
-        builder.AddAttribute(28, "aria-label", AriaLabel);
-        builder.AddAttribute(29, "aria-describedby", AriaDescribedBy);
+        builder.AddEventStopPropagationAttribute(28, "onclick", true);
+        builder.AddAttribute(29, "aria-label", AriaLabel);
+        builder.AddAttribute(30, "aria-describedby", AriaDescribedBy);
         builder.CloseElement();
 
         // Icone di validazione
         if (ShowValidationIcon && IsValid && ShouldShowValidationState)
         {
-            builder.OpenElement(30, "div");
-            builder.AddAttribute(31, "class", GetValidationIconClasses(true));
-            builder.OpenComponent<Icon.Icon>(32);
-            builder.AddComponentParameter(33, "Name", IconName.CheckCircle);
-            builder.AddComponentParameter(34, "Class", "w-5 h-5 text-success-500");
+            builder.OpenElement(31, "div");
+            builder.AddAttribute(32, "class", GetValidationIconClasses(true));
+            builder.OpenComponent<Icon.Icon>(33);
+            builder.AddComponentParameter(34, "Name", IconName.CheckCircle);
+            builder.AddComponentParameter(35, "Class", "w-5 h-5 text-success-500");
             builder.CloseComponent();
             builder.CloseElement();
         }
 
         if (ShowValidationIcon && IsInvalid && ShouldShowValidationState)
         {
-            builder.OpenElement(35, "div");
-            builder.AddAttribute(36, "class", GetValidationIconClasses(false));
-            builder.OpenComponent<Icon.Icon>(37);
-            builder.AddComponentParameter(38, "Name", IconName.XCircle);
-            builder.AddComponentParameter(39, "Class", "w-5 h-5 text-error-500");
+            builder.OpenElement(36, "div");
+            builder.AddAttribute(37, "class", GetValidationIconClasses(false));
+            builder.OpenComponent<Icon.Icon>(38);
+            builder.AddComponentParameter(39, "Name", IconName.XCircle);
+            builder.AddComponentParameter(40, "Class", "w-5 h-5 text-error-500");
             builder.CloseComponent();
             builder.CloseElement();
         }
@@ -688,40 +691,40 @@ public class DatePicker<TValue> : PickerBase<TValue>
         // Pulsante di cancellazione
         if (Clearable && HasValue() && !Disabled && !ReadOnly && !IsDisplayOnly)
         {
-            builder.OpenElement(40, "button");
-            builder.AddAttribute(41, "type", "button");
+            builder.OpenElement(41, "button");
+            builder.AddAttribute(42, "type", "button");
             // Left of the validation icon (right-3) when one is shown, so the icon does not cover it.
-            builder.AddAttribute(42, "class", (ShowValidationIcon && ShouldShowValidationState ? "absolute right-10" : "absolute right-2") + " top-1/2 -translate-y-1/2 text-neutral-400 dark:text-neutral-500 hover:text-neutral-600 dark:hover:text-neutral-300");
-            builder.AddAttribute(43, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClearValueAsync));
-            builder.AddEventStopPropagationAttribute(44, "onclick", true);
-            builder.AddMarkupContent(45, "<svg class=\"w-4 h-4\" fill=\"currentColor\" viewBox=\"0 0 20 20\"><path fill-rule=\"evenodd\" d=\"M4.293 4.293a1 1 0 011.414 0L10 8.586l4.293-4.293a1 1 0 111.414 1.414L11.414 10l4.293 4.293a1 1 0 01-1.414 1.414L10 11.414l-4.293 4.293a1 1 0 01-1.414-1.414L8.586 10 4.293 5.707a1 1 0 010-1.414z\" clip-rule=\"evenodd\"></path></svg>");
+            builder.AddAttribute(43, "class", (ShowValidationIcon && ShouldShowValidationState ? "absolute right-10" : "absolute right-2") + " top-1/2 -translate-y-1/2 text-neutral-400 dark:text-neutral-500 hover:text-neutral-600 dark:hover:text-neutral-300");
+            builder.AddAttribute(44, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClearValueAsync));
+            builder.AddEventStopPropagationAttribute(45, "onclick", true);
+            builder.AddMarkupContent(46, "<svg class=\"w-4 h-4\" fill=\"currentColor\" viewBox=\"0 0 20 20\"><path fill-rule=\"evenodd\" d=\"M4.293 4.293a1 1 0 011.414 0L10 8.586l4.293-4.293a1 1 0 111.414 1.414L11.414 10l4.293 4.293a1 1 0 01-1.414 1.414L10 11.414l-4.293 4.293a1 1 0 01-1.414-1.414L8.586 10 4.293 5.707a1 1 0 010-1.414z\" clip-rule=\"evenodd\"></path></svg>");
             builder.CloseElement();
         }
 
         // Icona finale
         if (IconEndFragment != null)
         {
-            builder.OpenElement(46, "div");
-            builder.AddAttribute(47, "class", "absolute right-3 top-1/2 -translate-y-1/2 pointer-events-none");
-            builder.AddContent(48, IconEndFragment);
+            builder.OpenElement(47, "div");
+            builder.AddAttribute(48, "class", "absolute right-3 top-1/2 -translate-y-1/2 pointer-events-none");
+            builder.AddContent(49, IconEndFragment);
             builder.CloseElement();
         }
         else if (!string.IsNullOrWhiteSpace(IconEnd))
         {
-            builder.OpenElement(49, "span");
-            builder.AddAttribute(50, "class", "absolute right-3 top-1/2 -translate-y-1/2 pointer-events-none");
-            builder.AddContent(51, IconEnd);
+            builder.OpenElement(50, "span");
+            builder.AddAttribute(51, "class", "absolute right-3 top-1/2 -translate-y-1/2 pointer-events-none");
+            builder.AddContent(52, IconEnd);
             builder.CloseElement();
         }
 
         // Dropdown
         if (IsOpen)
         {
-            builder.OpenElement(52, "div");
-            builder.AddAttribute(53, "class", ComputedDropdownClass);
-            builder.AddAttribute(54, "style", ComputedDropdownStyle);
-            builder.OpenElement(55, "div");
-            builder.AddAttribute(56, "class", "p-4");
+            builder.OpenElement(53, "div");
+            builder.AddAttribute(54, "class", ComputedDropdownClass);
+            builder.AddAttribute(55, "style", ComputedDropdownStyle);
+            builder.OpenElement(56, "div");
+            builder.AddAttribute(57, "class", "p-4");
 
             // The dropdown shows exactly one of the two views, depending on _currentView.
             if (_currentView == ViewMode.Calendar)

@@ -92,9 +92,10 @@ public class DateRangePicker : RangePickerBase<DateTime>
     protected override void OnParametersSet()
     {
         base.OnParametersSet();
-        // Re-syncs on every parameter set, so a parent re-render overwrites text typed but not yet
+        // Only a changed range re-syncs, so a parent re-render keeps text typed but not yet
         // committed by blur.
-        SyncInputText();
+        if (FormatRange() != _syncedText)
+            SyncInputText();
     }
 
     /// <inheritdoc />
@@ -309,8 +310,10 @@ public class DateRangePicker : RangePickerBase<DateTime>
     /// </summary>
     private void SyncInputText()
     {
-        _inputText = FormatRange();
+        _inputText = _syncedText = FormatRange();
     }
+
+    private string? _syncedText;
 
     /// <summary>
     /// The text follows every range update, as no parent re-render does so for an unbound picker.
@@ -520,38 +523,38 @@ public class DateRangePicker : RangePickerBase<DateTime>
         builder.AddAttribute(21, "value", _inputText);
         builder.AddAttribute(22, "placeholder", Placeholder);
         builder.AddAttribute(23, "disabled", Disabled);
-        builder.AddAttribute(23, "readonly", ReadOnly);
-        builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenDropdownAsync));
-        builder.AddAttribute(25, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleInputChange));
-        builder.AddAttribute(26, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputFocusAsync));
-        builder.AddAttribute(26, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputBlurAsync));
+        builder.AddAttribute(24, "readonly", ReadOnly);
+        builder.AddAttribute(25, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenDropdownAsync));
+        builder.AddAttribute(26, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleInputChange));
+        builder.AddAttribute(27, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputFocusAsync));
+        builder.AddAttribute(28, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputBlurAsync));
         // Stopping click propagation on the input and every dropdown button keeps these clicks
         // from reaching outer handlers that would close the dropdown.
-        builder.AddEventStopPropagationAttribute(27, "onclick", true);
+        builder.AddEventStopPropagationAttribute(29, "onclick", true);
         builder.CloseElement();
 
         // The clear button appears only when something is set and the field is editable.
         if (Clearable && (Start.HasValue || End.HasValue) && !Disabled && !ReadOnly)
         {
-            builder.OpenElement(28, "button");
-            builder.AddAttribute(29, "type", "button");
-            builder.AddAttribute(30, "class", "absolute right-2 top-1/2 -translate-y-1/2 text-neutral-400 dark:text-neutral-500 hover:text-neutral-600 dark:hover:text-neutral-300");
-            builder.AddAttribute(31, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClearRangeAsync));
-            builder.AddEventStopPropagationAttribute(32, "onclick", true);
-            builder.AddMarkupContent(33, "<svg class=\"w-4 h-4\" fill=\"currentColor\" viewBox=\"0 0 20 20\"><path fill-rule=\"evenodd\" d=\"M4.293 4.293a1 1 0 011.414 0L10 8.586l4.293-4.293a1 1 0 111.414 1.414L11.414 10l4.293 4.293a1 1 0 01-1.414 1.414L10 11.414l-4.293 4.293a1 1 0 01-1.414-1.414L8.586 10 4.293 5.707a1 1 0 010-1.414z\" clip-rule=\"evenodd\"></path></svg>");
+            builder.OpenElement(30, "button");
+            builder.AddAttribute(31, "type", "button");
+            builder.AddAttribute(32, "class", "absolute right-2 top-1/2 -translate-y-1/2 text-neutral-400 dark:text-neutral-500 hover:text-neutral-600 dark:hover:text-neutral-300");
+            builder.AddAttribute(33, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClearRangeAsync));
+            builder.AddEventStopPropagationAttribute(34, "onclick", true);
+            builder.AddMarkupContent(35, "<svg class=\"w-4 h-4\" fill=\"currentColor\" viewBox=\"0 0 20 20\"><path fill-rule=\"evenodd\" d=\"M4.293 4.293a1 1 0 011.414 0L10 8.586l4.293-4.293a1 1 0 111.414 1.414L11.414 10l4.293 4.293a1 1 0 01-1.414 1.414L10 11.414l-4.293 4.293a1 1 0 01-1.414-1.414L8.586 10 4.293 5.707a1 1 0 010-1.414z\" clip-rule=\"evenodd\"></path></svg>");
             builder.CloseElement();
         }
 
         if (IconEndFragment != null)
         {
-            builder.OpenElement(34, "div");
-            builder.AddContent(35, IconEndFragment);
+            builder.OpenElement(36, "div");
+            builder.AddContent(37, IconEndFragment);
             builder.CloseElement();
         }
         else if (!string.IsNullOrWhiteSpace(IconEnd))
         {
-            builder.OpenElement(36, "span");
-            builder.AddContent(37, IconEnd);
+            builder.OpenElement(38, "span");
+            builder.AddContent(39, IconEnd);
             builder.CloseElement();
         }
 
@@ -560,32 +563,32 @@ public class DateRangePicker : RangePickerBase<DateTime>
         // Dropdown
         if (IsOpen)
         {
-            builder.OpenElement(38, "div");
-            builder.AddAttribute(39, "class", ComputedDropdownClass);
-            builder.AddAttribute(40, "style", ComputedDropdownStyle);
-            builder.OpenElement(41, "div");
-            builder.AddAttribute(42, "class", "p-4");
+            builder.OpenElement(40, "div");
+            builder.AddAttribute(41, "class", ComputedDropdownClass);
+            builder.AddAttribute(42, "style", ComputedDropdownStyle);
+            builder.OpenElement(43, "div");
+            builder.AddAttribute(44, "class", "p-4");
 
             if (_currentView == ViewMode.Calendar)
             {
                 // Month navigation header
-                builder.OpenElement(43, "div");
-                builder.AddAttribute(44, "class", "flex items-center justify-between mb-4");
+                builder.OpenElement(45, "div");
+                builder.AddAttribute(46, "class", "flex items-center justify-between mb-4");
 
-                builder.OpenElement(45, "button");
-                builder.AddAttribute(46, "type", "button");
-                builder.AddAttribute(47, "class", "p-1 hover:bg-neutral-100 dark:hover:bg-neutral-700 rounded");
-                builder.AddAttribute(48, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, PreviousMonth));
-                builder.AddEventStopPropagationAttribute(49, "onclick", true);
-                builder.AddMarkupContent(50, "<svg class=\"w-5 h-5 text-neutral-600 dark:text-neutral-400\" fill=\"currentColor\" viewBox=\"0 0 20 20\"><path fill-rule=\"evenodd\" d=\"M12.707 5.293a1 1 0 010 1.414L9.414 10l3.293 3.293a1 1 0 01-1.414 1.414l-4-4a1 1 0 010-1.414l4-4a1 1 0 011.414 0z\" clip-rule=\"evenodd\"></path></svg>");
+                builder.OpenElement(47, "button");
+                builder.AddAttribute(48, "type", "button");
+                builder.AddAttribute(49, "class", "p-1 hover:bg-neutral-100 dark:hover:bg-neutral-700 rounded");
+                builder.AddAttribute(50, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, PreviousMonth));
+                builder.AddEventStopPropagationAttribute(51, "onclick", true);
+                builder.AddMarkupContent(52, "<svg class=\"w-5 h-5 text-neutral-600 dark:text-neutral-400\" fill=\"currentColor\" viewBox=\"0 0 20 20\"><path fill-rule=\"evenodd\" d=\"M12.707 5.293a1 1 0 010 1.414L9.414 10l3.293 3.293a1 1 0 01-1.414 1.414l-4-4a1 1 0 010-1.414l4-4a1 1 0 011.414 0z\" clip-rule=\"evenodd\"></path></svg>");
                 builder.CloseElement();
 
-                builder.OpenElement(52, "button");
-                builder.AddAttribute(53, "type", "button");
-                builder.AddAttribute(54, "class", "font-semibold text-neutral-900 dark:text-neutral-100 hover:bg-neutral-100 dark:hover:bg-neutral-700 px-3 py-1 rounded-md transition-colors duration-150");
-                builder.AddAttribute(55, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleMonthYearView));
-                builder.AddEventStopPropagationAttribute(56, "onclick", true);
-                builder.AddContent(57, GetMonthYearText());
+                builder.OpenElement(53, "button");
+                builder.AddAttribute(54, "type", "button");
+                builder.AddAttribute(55, "class", "font-semibold text-neutral-900 dark:text-neutral-100 hover:bg-neutral-100 dark:hover:bg-neutral-700 px-3 py-1 rounded-md transition-colors duration-150");
+                builder.AddAttribute(56, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ToggleMonthYearView));
+                builder.AddEventStopPropagationAttribute(57, "onclick", true);
+                builder.AddContent(58, GetMonthYearText());
                 builder.AddMarkupContent(59, "<svg class=\"w-4 h-4 inline-block ml-1\" fill=\"currentColor\" viewBox=\"0 0 20 20\"><path fill-rule=\"evenodd\" d=\"M5.293 7.293a1 1 0 011.414 0L10 10.586l3.293-3.293a1 1 0 111.414 1.414l-4 4a1 1 0 01-1.414 0l-4-4a1 1 0 010-1.414z\" clip-rule=\"evenodd\"></path></svg>");
                 builder.CloseElement();
 

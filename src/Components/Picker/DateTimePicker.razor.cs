@@ -91,14 +91,16 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
     }
 
     /// <summary>
-    /// Runs on every parameter update, so the selected parts and the text box are reset from
-    /// CurrentValue each time. DisplayMonth is left alone, so browsing is kept.
+    /// Runs on every parameter update, so the selected parts are reset from CurrentValue each
+    /// time; the text box only when the value or Text changed, so a parent re-render keeps text
+    /// typed but not yet committed. DisplayMonth is left alone, so browsing is kept.
     /// </summary>
     protected override void OnParametersSet()
     {
         base.OnParametersSet();
         InitializeSelectedDateTime();
-        SyncInputText();
+        if (DisplayText != _syncedText)
+            SyncInputText();
     }
 
     /// <summary>
@@ -421,8 +423,10 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
 
     private void SyncInputText()
     {
-        _inputText = DisplayText;
+        _inputText = _syncedText = DisplayText;
     }
+
+    private string? _syncedText;
 
     protected void HandleInputChange(ChangeEventArgs e)
     {

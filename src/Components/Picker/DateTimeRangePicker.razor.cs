@@ -88,9 +88,11 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
     {
         base.OnParametersSet();
 
-        // Re-sync state if parameters change externally
+        // Re-sync state if parameters change externally; the text only when the range changed, so
+        // a parent re-render keeps text typed but not yet committed.
         InitializeSelectedDateTimes();
-        SyncInputText();
+        if (FormatRange() != _syncedText)
+            SyncInputText();
     }
 
     private void InitializeSelectedDateTimes()
@@ -415,8 +417,10 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
 
     private void SyncInputText()
     {
-        _inputText = FormatRange();
+        _inputText = _syncedText = FormatRange();
     }
+
+    private string? _syncedText;
 
     /// <summary>
     /// The text follows every range update, as no parent re-render does so for an unbound picker.
@@ -425,6 +429,15 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
     {
         await base.UpdateRangeAsync(start, end);
         SyncInputText();
+    }
+
+    /// <summary>
+    /// Clears the range and starts the next selection from the start date.
+    /// </summary>
+    protected override async Task ClearRangeAsync()
+    {
+        CurrentMode = SelectionMode.StartDate;
+        await base.ClearRangeAsync();
     }
 
     protected void HandleInputChange(ChangeEventArgs e)

@@ -458,14 +458,16 @@ public abstract class RangePickerBase<TValue> : RalvoVio.UI.Components.Base.Comp
     protected virtual async Task HandleInputFocusAsync(FocusEventArgs args)
     {
         await OpenDropdownAsync();
+        await OnFocus.InvokeAsync(args);
     }
 
     /// <summary>
-    /// Only applies the typed text, so blur never closes the popup; outside clicks handle closing.
+    /// Only applies the typed text and raises OnBlur, so blur never closes the popup; outside clicks handle closing.
     /// </summary>
-    protected virtual Task HandleInputBlurAsync(FocusEventArgs args)
+    protected virtual async Task HandleInputBlurAsync(FocusEventArgs args)
     {
-        return CommitInputTextAsync();
+        await CommitInputTextAsync();
+        await OnBlur.InvokeAsync(args);
     }
 
     /// <summary>

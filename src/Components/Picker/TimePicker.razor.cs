@@ -293,7 +293,6 @@ public class TimePicker<TValue> : PickerBase<TValue>
     {
         builder.OpenElement(0, "div");
         builder.AddAttribute(1, "class", ComputedContainerClass);
-        builder.AddAttribute(2, "id", Id);
         builder.AddElementReferenceCapture(3, reference => ContainerRef = reference);
 
         if (!string.IsNullOrWhiteSpace(Label))
@@ -326,24 +325,24 @@ public class TimePicker<TValue> : PickerBase<TValue>
         builder.AddAttribute(27, "readonly", "readonly");
         // Focus opens the dropdown too, so a click only opens it; a toggle would close it again.
         builder.AddAttribute(28, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenDropdownAsync));
-        builder.AddAttribute(28, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputFocusAsync));
-        builder.AddAttribute(28, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputBlurAsync));
+        builder.AddAttribute(29, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputFocusAsync));
+        builder.AddAttribute(30, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputBlurAsync));
         // Stopping propagation keeps this click from also reaching handlers on ancestor elements.
-        builder.AddEventStopPropagationAttribute(29, "onclick", true);
-        builder.AddAttribute(30, "aria-label", AriaLabel);
-        builder.AddAttribute(31, "aria-describedby", AriaDescribedBy);
+        builder.AddEventStopPropagationAttribute(31, "onclick", true);
+        builder.AddAttribute(32, "aria-label", AriaLabel);
+        builder.AddAttribute(33, "aria-describedby", AriaDescribedBy);
         builder.CloseElement();
 
         // The clear button appears only when there is something to clear and the field is
         // editable.
-        if (Clearable && HasValue() && !Disabled && !ReadOnly)
+        if (Clearable && HasValue() && !Disabled && !ReadOnly && !IsDisplayOnly)
         {
-            builder.OpenElement(32, "button");
-            builder.AddAttribute(33, "type", "button");
-            builder.AddAttribute(34, "class", "absolute right-2 top-1/2 -translate-y-1/2 text-neutral-400 dark:text-neutral-500 hover:text-neutral-600 dark:hover:text-neutral-300");
-            builder.AddAttribute(35, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClearValueAsync));
-            builder.AddEventStopPropagationAttribute(36, "onclick", true);
-            builder.AddMarkupContent(37, ClearIconMarkup);
+            builder.OpenElement(34, "button");
+            builder.AddAttribute(35, "type", "button");
+            builder.AddAttribute(36, "class", "absolute right-2 top-1/2 -translate-y-1/2 text-neutral-400 dark:text-neutral-500 hover:text-neutral-600 dark:hover:text-neutral-300");
+            builder.AddAttribute(37, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClearValueAsync));
+            builder.AddEventStopPropagationAttribute(38, "onclick", true);
+            builder.AddMarkupContent(39, ClearIconMarkup);
             builder.CloseElement();
         }
 

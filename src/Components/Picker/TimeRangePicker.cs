@@ -371,34 +371,35 @@ public class TimeRangePicker : RangePickerBase<TimeSpan>
         // it opens the dropdown (a click toggle would close what focus just opened).
         builder.AddAttribute(24, "readonly", "readonly");
         builder.AddAttribute(25, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, OpenDropdownAsync));
-        builder.AddAttribute(25, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputFocusAsync));
+        builder.AddAttribute(26, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputFocusAsync));
+        builder.AddAttribute(27, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, HandleInputBlurAsync));
         // Stops propagation so this click does not also reach handlers on parent elements.
-        builder.AddEventStopPropagationAttribute(26, "onclick", true);
+        builder.AddEventStopPropagationAttribute(28, "onclick", true);
         builder.CloseElement();
 
         // The clear button shows only when there is something to clear and the field can be
         // edited.
         if (Clearable && (Start.HasValue || End.HasValue) && !Disabled && !ReadOnly)
         {
-            builder.OpenElement(27, "button");
-            builder.AddAttribute(28, "type", "button");
-            builder.AddAttribute(29, "class", "absolute right-2 top-1/2 -translate-y-1/2 text-neutral-400 dark:text-neutral-500 hover:text-neutral-600 dark:hover:text-neutral-300");
-            builder.AddAttribute(30, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClearRangeAsync));
-            builder.AddEventStopPropagationAttribute(31, "onclick", true);
-            builder.AddMarkupContent(32, "<svg class=\"w-4 h-4\" fill=\"currentColor\" viewBox=\"0 0 20 20\"><path fill-rule=\"evenodd\" d=\"M4.293 4.293a1 1 0 011.414 0L10 8.586l4.293-4.293a1 1 0 111.414 1.414L11.414 10l4.293 4.293a1 1 0 01-1.414 1.414L10 11.414l-4.293 4.293a1 1 0 01-1.414-1.414L8.586 10 4.293 5.707a1 1 0 010-1.414z\" clip-rule=\"evenodd\"></path></svg>");
+            builder.OpenElement(29, "button");
+            builder.AddAttribute(30, "type", "button");
+            builder.AddAttribute(31, "class", "absolute right-2 top-1/2 -translate-y-1/2 text-neutral-400 dark:text-neutral-500 hover:text-neutral-600 dark:hover:text-neutral-300");
+            builder.AddAttribute(32, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ClearRangeAsync));
+            builder.AddEventStopPropagationAttribute(33, "onclick", true);
+            builder.AddMarkupContent(34, "<svg class=\"w-4 h-4\" fill=\"currentColor\" viewBox=\"0 0 20 20\"><path fill-rule=\"evenodd\" d=\"M4.293 4.293a1 1 0 011.414 0L10 8.586l4.293-4.293a1 1 0 111.414 1.414L11.414 10l4.293 4.293a1 1 0 01-1.414 1.414L10 11.414l-4.293 4.293a1 1 0 01-1.414-1.414L8.586 10 4.293 5.707a1 1 0 010-1.414z\" clip-rule=\"evenodd\"></path></svg>");
             builder.CloseElement();
         }
 
         if (IconEndFragment != null)
         {
-            builder.OpenElement(33, "div");
-            builder.AddContent(34, IconEndFragment);
+            builder.OpenElement(35, "div");
+            builder.AddContent(36, IconEndFragment);
             builder.CloseElement();
         }
         else if (!string.IsNullOrWhiteSpace(IconEnd))
         {
-            builder.OpenElement(35, "span");
-            builder.AddContent(36, IconEnd);
+            builder.OpenElement(37, "span");
+            builder.AddContent(38, IconEnd);
             builder.CloseElement();
         }
 
@@ -406,29 +407,29 @@ public class TimeRangePicker : RangePickerBase<TimeSpan>
 
         if (IsOpen)
         {
-            builder.OpenElement(37, "div");
-            builder.AddAttribute(38, "class", ComputedDropdownClass);
-            builder.AddAttribute(39, "style", ComputedDropdownStyle);
-
-            builder.OpenElement(40, "div");
-            builder.AddAttribute(41, "class", "p-4");
+            builder.OpenElement(39, "div");
+            builder.AddAttribute(40, "class", ComputedDropdownClass);
+            builder.AddAttribute(41, "style", ComputedDropdownStyle);
 
             builder.OpenElement(42, "div");
-            builder.AddAttribute(43, "class", "grid grid-cols-2 gap-4");
+            builder.AddAttribute(43, "class", "p-4");
+
+            builder.OpenElement(44, "div");
+            builder.AddAttribute(45, "class", "grid grid-cols-2 gap-4");
             // Each section gets its own region, so the sequence numbers inside RenderTimeSection
             // can restart at 0 without clashing.
-            RenderTimeSection(builder, 44, "Orario Inizio", isStart: true);
-            RenderTimeSection(builder, 45, "Orario Fine", isStart: false);
+            RenderTimeSection(builder, 46, "Orario Inizio", isStart: true);
+            RenderTimeSection(builder, 47, "Orario Fine", isStart: false);
             builder.CloseElement();
 
-            builder.OpenElement(46, "div");
-            builder.AddAttribute(47, "class", "mt-4 pt-3 border-t border-neutral-200 dark:border-neutral-700");
-            builder.OpenElement(48, "button");
-            builder.AddAttribute(49, "type", "button");
-            builder.AddAttribute(50, "class", "w-full py-2 px-4 text-sm bg-primary-600 text-white hover:bg-primary-700 rounded transition-colors duration-150");
-            builder.AddAttribute(51, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ApplyTimeRangeAsync));
-            builder.AddEventStopPropagationAttribute(52, "onclick", true);
-            builder.AddContent(53, "Applica");
+            builder.OpenElement(48, "div");
+            builder.AddAttribute(49, "class", "mt-4 pt-3 border-t border-neutral-200 dark:border-neutral-700");
+            builder.OpenElement(50, "button");
+            builder.AddAttribute(51, "type", "button");
+            builder.AddAttribute(52, "class", "w-full py-2 px-4 text-sm bg-primary-600 text-white hover:bg-primary-700 rounded transition-colors duration-150");
+            builder.AddAttribute(53, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, ApplyTimeRangeAsync));
+            builder.AddEventStopPropagationAttribute(54, "onclick", true);
+            builder.AddContent(55, "Applica");
             builder.CloseElement();
             builder.CloseElement();
 

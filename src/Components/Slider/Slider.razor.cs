@@ -600,17 +600,17 @@ namespace RalvoVio.UI.Components.Slider
             builder.AddAttribute(31, "readonly", ReadOnly || IsDisplayOnly);
             builder.AddAttribute(32, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleInput));
             builder.AddAttribute(33, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnFocus.InvokeAsync(e)));
-            builder.AddAttribute(22, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
+            builder.AddAttribute(34, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
             builder.CloseElement();
 
-            builder.OpenElement(34, "div");
-            builder.AddAttribute(35, "class", ComputedThumbClass);
-            builder.AddAttribute(36, "style", ComputedThumbStyle);
+            builder.OpenElement(35, "div");
+            builder.AddAttribute(36, "class", ComputedThumbClass);
+            builder.AddAttribute(37, "style", ComputedThumbStyle);
             if (ShowTooltip)
             {
-                builder.OpenElement(37, "div");
-                builder.AddAttribute(38, "class", ComputedTooltipClass);
-                builder.AddContent(39, FormattedValue);
+                builder.OpenElement(38, "div");
+                builder.AddAttribute(39, "class", ComputedTooltipClass);
+                builder.AddContent(40, FormattedValue);
                 builder.CloseElement();
             }
             builder.CloseElement();
@@ -623,15 +623,15 @@ namespace RalvoVio.UI.Components.Slider
                 {
                     // Every mark reuses sequence 40 in a loop without keys, so the diff matches
                     // marks by position when the list changes.
-                    builder.OpenElement(40, "div");
-                    builder.AddAttribute(41, "class", "absolute top-full mt-2 -translate-x-1/2");
-                    builder.AddAttribute(42, "style", "left: " + GetMarkPosition(mark.Value));
-                    builder.AddMarkupContent(43, "<div class=\"w-0.5 h-2 bg-neutral-400 mx-auto mb-1\"></div>");
+                    builder.OpenElement(41, "div");
+                    builder.AddAttribute(42, "class", "absolute top-full mt-2 -translate-x-1/2");
+                    builder.AddAttribute(43, "style", "left: " + GetMarkPosition(mark.Value));
+                    builder.AddMarkupContent(44, "<div class=\"w-0.5 h-2 bg-neutral-400 mx-auto mb-1\"></div>");
                     if (!string.IsNullOrWhiteSpace(mark.Label))
                     {
-                        builder.OpenElement(44, "div");
-                        builder.AddAttribute(45, "class", "text-xs text-neutral-600 whitespace-nowrap");
-                        builder.AddContent(46, mark.Label);
+                        builder.OpenElement(45, "div");
+                        builder.AddAttribute(46, "class", "text-xs text-neutral-600 whitespace-nowrap");
+                        builder.AddContent(47, mark.Label);
                         builder.CloseElement();
                     }
                     builder.CloseElement();

@@ -412,24 +412,24 @@ public class Textarea : InputComponentBase<string>
         // Event handlers
         __builder.AddAttribute(9, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleInput));
         __builder.AddAttribute(10, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, HandleChange));
-        __builder.AddAttribute(17, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnFocus.InvokeAsync(e)));
-        __builder.AddAttribute(18, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
+        __builder.AddAttribute(11, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnFocus.InvokeAsync(e)));
+        __builder.AddAttribute(12, "onblur", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
 
         // Other attributes
-        __builder.AddMultipleAttributes(11, BuildTextareaAttributes());
+        __builder.AddMultipleAttributes(13, BuildTextareaAttributes());
 
         __builder.CloseElement(); // </textarea>
 
         // Character count (if enabled and MaxLength is set)
         if (ShowCharacterCount && MaxLength.HasValue)
         {
-            __builder.OpenElement(12, "div");
-            __builder.AddAttribute(13, "class", ComputedCharacterCountClass);
+            __builder.OpenElement(14, "div");
+            __builder.AddAttribute(15, "class", ComputedCharacterCountClass);
             // The counter is drawn only when MaxLength is set; ShowCharacterCount on its own shows
             // nothing.
-            __builder.AddContent(14, CurrentLength);
-            __builder.AddContent(15, " / ");
-            __builder.AddContent(16, MaxLength);
+            __builder.AddContent(16, CurrentLength);
+            __builder.AddContent(17, " / ");
+            __builder.AddContent(18, MaxLength);
             __builder.CloseElement();
         }
 

@@ -25,13 +25,13 @@ public partial class ToggleButton
         __builder.AddAttribute(6, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, HandleToggleAsync));
         // Blocca la propagazione del click agli elementi contenitori
         Microsoft.AspNetCore.Components.Web.WebRenderTreeBuilderExtensions.AddEventStopPropagationAttribute(__builder, 7, "onclick", true);
-        __builder.AddAttribute(17, "onfocus", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, e => OnFocus.InvokeAsync(e)));
-        __builder.AddAttribute(18, "onblur", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
+        __builder.AddAttribute(8, "onfocus", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, e => OnFocus.InvokeAsync(e)));
+        __builder.AddAttribute(9, "onblur", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.FocusEventArgs>(this, e => OnBlur.InvokeAsync(e)));
 
         // Thumb element
-        __builder.OpenElement(8, "span");
-        __builder.AddAttribute(9, "class", ComputedThumbClass);
-        __builder.AddAttribute(10, "aria-hidden", "true");
+        __builder.OpenElement(10, "span");
+        __builder.AddAttribute(11, "class", ComputedThumbClass);
+        __builder.AddAttribute(12, "aria-hidden", "true");
 
         __builder.CloseElement(); // span
         __builder.CloseElement(); // button
@@ -41,21 +41,21 @@ public partial class ToggleButton
         {
             // The label is not linked by "for", so it toggles through its own onclick, which goes
             // through the same guard as the button.
-            __builder.OpenElement(11, "label");
-            __builder.AddAttribute(12, "class", ComputedLabelClass);
-            __builder.AddAttribute(13, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, HandleToggleAsync));
+            __builder.OpenElement(13, "label");
+            __builder.AddAttribute(14, "class", ComputedLabelClass);
+            __builder.AddAttribute(15, "onclick", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, HandleToggleAsync));
 
             if (LabelContent != null)
             {
-                __builder.AddContent(14, LabelContent);
+                __builder.AddContent(16, LabelContent);
             }
             else
             {
-                __builder.AddContent(15, Label);
+                __builder.AddContent(17, Label);
 
                 if (Required)
                 {
-                    __builder.AddMarkupContent(16, "<span class=\"text-error-500 ml-0.5\">*</span>");
+                    __builder.AddMarkupContent(18, "<span class=\"text-error-500 ml-0.5\">*</span>");
                 }
             }
 
