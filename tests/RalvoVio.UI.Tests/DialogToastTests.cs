@@ -67,6 +67,44 @@ public class DialogToastTests : LibraryTestContext
         cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("[role=dialog]")), Wait);
     }
 
+    [Fact]
+    public async Task Dialog_DoubleClickOnConfirm_ConfirmsAndClosesOnce()
+    {
+        var cut = Render<DialogContainer>();
+        int confirms = 0, closes = 0;
+        await cut.InvokeAsync(() => Dialogs.Show(new DialogOptions
+        {
+            Title = "T", OnConfirm = () => confirms++, OnClose = () => closes++
+        }));
+        cut.WaitForAssertion(() => Assert.True(Visible(cut.Find("[role=dialog]"))), Wait);
+
+        ClickButton(cut, "Confirm");
+        ClickButton(cut, "Confirm");
+
+        cut.WaitForAssertion(() => Assert.Empty(cut.FindAll("[role=dialog]")), Wait);
+        Assert.Equal((1, 1), (confirms, closes));
+    }
+
+    // A show raised on another thread while the renderer is busy joins the list on the renderer.
+    [Fact]
+    public async Task Containers_ShowFromAnotherThreadWhileTheRendererIsBusy_JoinOnTheRenderer()
+    {
+        var dialogs = Render<DialogContainer>();
+        var toasts = Render<ToastContainer>();
+        await dialogs.InvokeAsync(() =>
+        {
+            var other = new Thread(() => { Dialogs.Show("Other", "thread"); Toasts.Info("Other thread", duration: 0); });
+            other.Start();
+            other.Join();
+            Dialogs.Show("Renderer", "thread");
+            Toasts.Info("Renderer thread", duration: 0);
+            Assert.Single(dialogs.FindAll("[role=dialog]"));
+            Assert.Single(toasts.FindAll("[role=alert]"));
+        });
+        dialogs.WaitForAssertion(() => Assert.Equal(2, dialogs.FindAll("[role=dialog]").Count), Wait);
+        toasts.WaitForAssertion(() => Assert.Equal(2, toasts.FindAll("[role=alert]").Count), Wait);
+    }
+
     // J3: ConfirmAsync completes with the button clicked.
     [Fact]
     public async Task ConfirmAsync_CompletesWithTheClickedButton()

@@ -93,4 +93,24 @@ public class ThemeNavTests : LibraryTestContext
         Assert.False(state.IsOpen);
         Assert.Empty(Render<Navbar>(p => p.Add(c => c.Brand, "Brand")).FindAll("button"));
     }
+
+    [Fact]
+    public void Sidebar_WithoutIsOpenBinding_TheBackdropClosesIt_AndTheToggleOpensIt()
+    {
+        var cut = Render<Sidebar>(p => p.Add(c => c.Collapsible, true));
+
+        cut.Find("div.inset-0").Click();
+        Assert.Empty(cut.FindAll("div.inset-0"));
+        Assert.Contains("-translate-x-full", cut.Find("aside").ClassList);
+
+        cut.Find("aside button").Click();
+        Assert.Contains("translate-x-0", cut.Find("aside").ClassList);
+    }
+
+    [Fact]
+    public void SidebarItem_PreventDefault_KeepsTheLinkFromNavigating()
+    {
+        var cut = Render<SidebarItem>(p => p.Add(c => c.Path, "/x").Add(c => c.PreventDefault, true));
+        Assert.True(cut.Find("a").HasAttribute("blazor:onclick:preventDefault"));
+    }
 }

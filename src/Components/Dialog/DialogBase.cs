@@ -16,6 +16,10 @@ namespace RalvoVio.UI.Components.Dialog;
 public class DialogBase : RalvoVio.UI.Components.Base.ComponentBase
 {
     private bool _isVisible;
+    /// <summary>
+    /// Set by the first close, so a double click during the close delay acts only once.
+    /// </summary>
+    private bool _isClosing;
     protected ElementReference DialogElement;
 
     /// <summary>
@@ -179,12 +183,14 @@ public class DialogBase : RalvoVio.UI.Components.Base.ComponentBase
     /// </summary>
     protected async Task HandleConfirmAsync()
     {
+        if (_isClosing) return;
         Options.OnConfirm?.Invoke();
         await CloseAsync();
     }
 
     protected async Task HandleCancelAsync()
     {
+        if (_isClosing) return;
         Options.OnCancel?.Invoke();
         await CloseAsync();
     }
@@ -212,8 +218,10 @@ public class DialogBase : RalvoVio.UI.Components.Base.ComponentBase
     /// </summary>
     private async Task CloseAsync()
     {
-        // Repeated calls during the wait, such as a double click, each reach the notifications
-        // after their own delay.
+        // Repeated calls during the wait, such as a double click, return here, so the
+        // notifications run once.
+        if (_isClosing) return;
+        _isClosing = true;
         _isVisible = false;
         StateHasChanged();
 

@@ -24,10 +24,13 @@ public class DialogContainerBase : RalvoVio.UI.Components.Base.ComponentBase, ID
 
     private void HandleShowDialog(DialogInstance dialog)
     {
-        Dialogs.Add(dialog);
-        // Service events can be raised off the renderer's synchronization context, so re-render is
-        // marshalled through InvokeAsync.
-        InvokeAsync(StateHasChanged);
+        // Service events can be raised off the renderer's synchronization context, so the list
+        // change and the re-render are marshalled through InvokeAsync.
+        InvokeAsync(() =>
+        {
+            Dialogs.Add(dialog);
+            StateHasChanged();
+        });
     }
 
     private void HandleCloseDialog(Guid id)
@@ -35,12 +38,15 @@ public class DialogContainerBase : RalvoVio.UI.Components.Base.ComponentBase, ID
         // Guid.Empty means close all dialogs.
         if (id == Guid.Empty)
         {
-            Dialogs.Clear();
-            InvokeAsync(StateHasChanged);
+            InvokeAsync(() =>
+            {
+                Dialogs.Clear();
+                StateHasChanged();
+            });
         }
         else
         {
-            RemoveDialog(id);
+            InvokeAsync(() => RemoveDialog(id));
         }
     }
 

@@ -297,9 +297,10 @@ namespace RalvoVio.UI.Components.Sidebar
         /// </summary>
         public async Task Toggle()
         {
-            // Without a bound IsOpenChanged this does nothing visible. IsOpen changes only when
-            // the parent passes the new value back.
-            await IsOpenChanged.InvokeAsync(!IsOpen);
+            // IsOpen changes here as well, so the sidebar toggles even without a bound
+            // IsOpenChanged.
+            IsOpen = !IsOpen;
+            await IsOpenChanged.InvokeAsync(IsOpen);
         }
 
         /// <summary>
@@ -307,6 +308,7 @@ namespace RalvoVio.UI.Components.Sidebar
         /// </summary>
         public async Task Close()
         {
+            IsOpen = false;
             await IsOpenChanged.InvokeAsync(false);
         }
 

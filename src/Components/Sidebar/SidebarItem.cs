@@ -4,6 +4,7 @@
     using Microsoft.AspNetCore.Components;
     using Microsoft.AspNetCore.Components.Rendering;
     using Microsoft.AspNetCore.Components.Routing;
+    using Microsoft.AspNetCore.Components.Web;
     namespace RalvoVio.UI.Components.Sidebar;
     /// <summary>
     /// A sidebar navigation link with active state styling, re-rendering on location changes,
@@ -122,25 +123,26 @@
             // A null Path is passed straight through as the href.
             __builder.AddAttribute(1, "href", Path);
             __builder.AddAttribute(2, "class", ComputedClass);
+            __builder.AddEventPreventDefaultAttribute(3, "onclick", PreventDefault);
 
             // The icon wrapper is emitted only if there is something to put in it, so an item with
             // neither Icon nor IconName has no empty slot.
             if (Icon != null || IconName.HasValue)
             {
-                __builder.OpenElement(3, "span");
-                __builder.AddAttribute(4, "class", IconClass);
+                __builder.OpenElement(4, "span");
+                __builder.AddAttribute(5, "class", IconClass);
                 // A custom Icon fragment wins over IconName when both are set.
                 if (Icon != null)
                 {
-                    __builder.AddContent(5, Icon);
+                    __builder.AddContent(6, Icon);
                 }
                 else if (IconName.HasValue)
                 {
                     // The component's full namespace is used because the Icon parameter on this
                     // class has the same name.
-                    __builder.OpenComponent<global::RalvoVio.UI.Components.Icon.Icon>(6);
-                    __builder.AddComponentParameter(7, "Name", IconName.Value);
-                    __builder.AddComponentParameter(8, "Size", Size.Md);
+                    __builder.OpenComponent<global::RalvoVio.UI.Components.Icon.Icon>(7);
+                    __builder.AddComponentParameter(8, "Name", IconName.Value);
+                    __builder.AddComponentParameter(9, "Size", Size.Md);
                     __builder.CloseComponent();
                 }
                 __builder.CloseElement();
@@ -150,24 +152,24 @@
             // rendered.
             if (Label != null || ChildContent != null)
             {
-                __builder.OpenElement(9, "span");
-                __builder.AddAttribute(10, "class", LabelClass);
+                __builder.OpenElement(10, "span");
+                __builder.AddAttribute(11, "class", LabelClass);
                 if (Label != null)
                 {
-                    __builder.AddContent(11, Label);
+                    __builder.AddContent(12, Label);
                 }
                 else
                 {
-                    __builder.AddContent(12, ChildContent);
+                    __builder.AddContent(13, ChildContent);
                 }
                 __builder.CloseElement();
             }
 
             if (Badge != null)
             {
-                __builder.OpenElement(13, "span");
-                __builder.AddAttribute(14, "class", BadgeClass);
-                __builder.AddContent(15, Badge);
+                __builder.OpenElement(14, "span");
+                __builder.AddAttribute(15, "class", BadgeClass);
+                __builder.AddContent(16, Badge);
                 __builder.CloseElement();
             }
 

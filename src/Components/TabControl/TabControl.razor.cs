@@ -125,9 +125,14 @@ public partial class TabControl : RalvoVio.UI.Components.Base.ComponentBase
 
     internal void RemoveTab(TabItem tab)
     {
-        // Removing a tab shifts the index of every later tab down by one. ActiveIndex is not
-        // adjusted, so it can then point at a different tab or past the end.
+        // Removing a tab shifts the index of every later tab down by one, so the shown index
+        // moves down with it when a tab before it, or the shown last tab, is removed.
+        var index = _tabs.IndexOf(tab);
         _tabs.Remove(tab);
+        if (index >= 0 && _activeIndex > 0 && (index < _activeIndex || _activeIndex >= _tabs.Count))
+        {
+            _activeIndex--;
+        }
         StateHasChanged();
     }
 

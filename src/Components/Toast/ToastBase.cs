@@ -21,10 +21,11 @@ public class ToastBase : RalvoVio.UI.Components.Base.ComponentBase, IDisposable
     /// </summary>
     private bool _isVisible = true;
     /// <summary>
-    /// Only the close timer is kept; the progress timer stops and disposes itself once it reaches
-    /// zero.
+    /// The close timer and the progress timer, both stopped on Dispose; the progress timer also
+    /// stops and disposes itself once it reaches zero.
     /// </summary>
     private System.Timers.Timer? _timer;
+    private System.Timers.Timer? _progressTimer;
 
     /// <summary>
     /// Milliseconds between progress bar updates.
@@ -325,7 +326,7 @@ public class ToastBase : RalvoVio.UI.Components.Base.ComponentBase, IDisposable
             var totalSteps = Duration / updateInterval;
             var decrementPerStep = 100.0 / totalSteps;
 
-            var progressTimer = new System.Timers.Timer(updateInterval);
+            var progressTimer = _progressTimer = new System.Timers.Timer(updateInterval);
             progressTimer.Elapsed += (_, _) =>
             {
                 _progressPercentage -= decrementPerStep;
@@ -351,7 +352,9 @@ public class ToastBase : RalvoVio.UI.Components.Base.ComponentBase, IDisposable
     protected async Task HandleCloseAsync()
     {
         // The hidden classes play the exit transition first; OnClose waits 300 ms so the animation
-        // can finish before the parent removes the toast.
+        // can finish before the parent removes the toast. The close timer is stopped, so it does
+        // not close the toast a second time.
+        _timer?.Stop();
         _isVisible = false;
         StateHasChanged();
 
@@ -396,6 +399,8 @@ public class ToastBase : RalvoVio.UI.Components.Base.ComponentBase, IDisposable
         // has already been disposed.
         _timer?.Stop();
         _timer?.Dispose();
+        _progressTimer?.Stop();
+        _progressTimer?.Dispose();
         base.Dispose();
     }
 }

@@ -109,26 +109,29 @@ public class ToastContainerBase : Base.ComponentBase, IDisposable
     }
 
     /// <summary>
-    /// May run on a thread outside the renderer, so rendering is marshalled through InvokeAsync
-    /// rather than calling StateHasChanged directly.
+    /// May run on a thread outside the renderer, so the list change and the rendering are
+    /// marshalled through InvokeAsync rather than run directly.
     /// </summary>
     private void HandleShowNotification(ToastNotification notification)
     {
-        // Ensure max toasts limit
-        if (Notifications.Count >= MaxToasts)
+        _ = InvokeAsync(() =>
         {
-            // Only one toast is dropped per new arrival, so with MaxToasts 5 and 5 shown, the
-            // oldest goes and the count stays 5; a MaxToasts of zero or less still lets every new
-            // toast through.
-            var firstNotification = Notifications.FirstOrDefault();
-            if (firstNotification != null)
+            // Ensure max toasts limit
+            if (Notifications.Count >= MaxToasts)
             {
-                Notifications.Remove(firstNotification);
+                // Only one toast is dropped per new arrival, so with MaxToasts 5 and 5 shown,
+                // the oldest goes and the count stays 5; a MaxToasts of zero or less still lets
+                // every new toast through.
+                var firstNotification = Notifications.FirstOrDefault();
+                if (firstNotification != null)
+                {
+                    Notifications.Remove(firstNotification);
+                }
             }
-        }
 
-        Notifications.Add(notification);
-        _ = InvokeAsync(StateHasChanged);
+            Notifications.Add(notification);
+            StateHasChanged();
+        });
     }
 
     /// <summary>
@@ -137,7 +140,7 @@ public class ToastContainerBase : Base.ComponentBase, IDisposable
     /// </summary>
     private void HandleCloseNotification(Guid id)
     {
-        RemoveNotification(id);
+        _ = InvokeAsync(() => RemoveNotification(id));
     }
 
     protected void RemoveNotification(Guid id)
