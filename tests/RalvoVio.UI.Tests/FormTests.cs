@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.Extensions.DependencyInjection;
 using RalvoVio.UI.Components.Form;
+using RalvoVio.UI.Components.Input;
 using RalvoVio.UI.Enums;
 using ValidationMessage = RalvoVio.UI.Components.Form.ValidationMessage<string?>;
 
@@ -129,6 +130,38 @@ public class FormTests : LibraryTestContext
         Assert.Single(cut.Instance.CurrentEditContext!.GetValidationMessages(() => person.Name));
         cut.Find("#name").Change("Ann");
         Assert.Empty(cut.Instance.CurrentEditContext!.GetValidationMessages(() => person.Name));
+    }
+
+    [Fact]
+    public void FluentValidationAdapter_ValidatesIntoANewlyCascadedEditContext()
+    {
+        var (first, second) = (new EditContext(new Person()), new EditContext(new Person()));
+        RenderFragment adapter = b => { b.OpenComponent<FluentValidationAdapter<Person>>(0); b.CloseComponent(); };
+        var cut = Render<CascadingValue<EditContext>>(p => p.Add(x => x.Value, first).Add(x => x.ChildContent, adapter));
+        cut.Render(p => p.Add(x => x.Value, second).Add(x => x.ChildContent, adapter));
+
+        Assert.False(second.Validate());
+        Assert.Contains("Name required", second.GetValidationMessages());
+        Assert.True(first.Validate());
+    }
+
+    [Fact]
+    public async Task Input_RemovedFromTheForm_NoLongerFollowsItsValidation()
+    {
+        var person = new Person();
+        RenderFragment input = b =>
+        {
+            b.OpenComponent<TextInput>(0);
+            b.AddAttribute(1, "ValueExpression", (Expression<Func<string?>>)(() => person.Name));
+            b.CloseComponent();
+        };
+        var cut = Render<Form<Person>>(p => p.Add(x => x.Model, person).Add(x => x.ChildContent, input));
+        var removed = cut.FindComponent<TextInput>().Instance;
+        cut.Render(p => p.Add(x => x.ChildContent, (RenderFragment)(_ => { })));
+
+        await cut.Find("form").SubmitAsync();
+        Assert.Contains("Name required", cut.Instance.CurrentEditContext!.GetValidationMessages());
+        Assert.Null(removed.AdditionalAttributes);
     }
 
     [Fact]

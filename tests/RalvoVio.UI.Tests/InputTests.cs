@@ -186,6 +186,22 @@ public class InputTests : LibraryTestContext
     }
 
     [Fact]
+    public void Empty_Text_leaves_the_bound_value_shown_and_typed()
+    {
+        string? note = "note", name = "Ann", color = "#ff0000";
+        var area = Render<Textarea>(p => p.Bind(x => x.Value, note, v => note = v, () => note).Add(x => x.Text, ""));
+        Assert.Equal("note", area.Find("textarea").GetAttribute("value"));
+        area.Find("textarea").Input("notes");
+        Assert.Equal("notes", area.Find("textarea").GetAttribute("value"));
+
+        var text = Render<TextInput>(p => p.Bind(x => x.Value, name, v => name = v, () => name).Add(x => x.Text, ""));
+        Assert.Equal("Ann", text.Find("input").GetAttribute("value"));
+
+        var picker = Render<ColorPicker>(p => p.Bind(x => x.Value, color, v => color = v, () => color).Add(x => x.Text, ""));
+        Assert.Contains("background-color: #ff0000", picker.Markup);
+    }
+
+    [Fact]
     public void ToggleButton_unbound_shows_never_set_colour_then_toggles()
     {
         var cut = Render<ToggleButton>();

@@ -293,9 +293,10 @@ public abstract class InputComponentBase<TValue> : InputBase<TValue>, IThemedCom
     }
 
     /// <summary>
-    /// Dispose method to unsubscribe from validation events.
+    /// Dispose method to unsubscribe from validation events; the input base's own disposal runs
+    /// first and calls it.
     /// </summary>
-    public void Dispose()
+    protected override void Dispose(bool disposing)
     {
         if (EditContext != null)
         {

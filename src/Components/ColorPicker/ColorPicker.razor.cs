@@ -160,7 +160,7 @@ public partial class ColorPicker : InputComponentBase<string>
     /// <summary>
     /// Display value - Text if set (display-only mode), otherwise CurrentValue.
     /// </summary>
-    protected string DisplayValue => Text ?? CurrentValue ?? "#000000";
+    protected string DisplayValue => (IsDisplayOnly ? Text : CurrentValue) ?? "#000000";
 
     /// <summary>
     /// Container CSS classes.
@@ -199,7 +199,7 @@ public partial class ColorPicker : InputComponentBase<string>
     /// <summary>
     /// Swatch button inline style (background color).
     /// </summary>
-    protected string ComputedSwatchStyle => $"background-color: {DisplayValue}; background-image: linear-gradient({DisplayValue}, {DisplayValue}), {GetCheckerboardPattern()}";
+    protected string ComputedSwatchStyle => $"background-color: {DisplayValue}; background-image: linear-gradient({DisplayValue}, {DisplayValue}), {GetCheckerboardPattern()}; background-size: auto, 8px 8px, 8px 8px; background-position: 0 0, 0 0, 4px 4px";
 
     /// <summary>
     /// Input CSS classes using InputStyling constants.
@@ -448,8 +448,8 @@ public partial class ColorPicker : InputComponentBase<string>
     /// </summary>
     protected string GetCheckerboardPattern()
     {
-        // Two identical layers drawn under the colour layer of ComputedSwatchStyle, so a colour
-        // with transparency shows a pattern behind it.
+        // Two identical layers drawn under the colour layer of ComputedSwatchStyle, tiled and offset
+        // there into a checkerboard, so a colour with transparency shows a pattern behind it.
         return "linear-gradient(45deg, #ccc 25%, transparent 25%, transparent 75%, #ccc 75%, #ccc), linear-gradient(45deg, #ccc 25%, transparent 25%, transparent 75%, #ccc 75%, #ccc)";
     }
 

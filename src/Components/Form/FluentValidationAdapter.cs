@@ -38,6 +38,11 @@ public class FluentValidationAdapter<TModel> : ComponentBase, IDisposable
     private ValidationMessageStore? _messageStore;
 
     /// <summary>
+    /// EditContext the message store and the handlers belong to
+    /// </summary>
+    private EditContext? _storeEditContext;
+
+    /// <summary>
     /// Renders nothing; the component exists only to hook validation into the cascaded EditContext.
     /// </summary>
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
@@ -63,11 +68,18 @@ public class FluentValidationAdapter<TModel> : ComponentBase, IDisposable
             }
 
             // Inizializza il message store
-            if (_messageStore == null)
+            if (_storeEditContext != EditContext)
             {
-                // Created once and bound to the first EditContext; a later context would still
-                // write to this store.
+                // One store per EditContext: when a new context is cascaded (e.g. a new model), the
+                // old context loses this adapter's messages and handlers, and the new one gets a store.
+                _messageStore?.Clear();
+                if (_storeEditContext != null)
+                {
+                    _storeEditContext.OnValidationRequested -= OnValidationRequested;
+                    _storeEditContext.OnFieldChanged -= OnFieldChanged;
+                }
                 _messageStore = new ValidationMessageStore(EditContext);
+                _storeEditContext = EditContext;
             }
 
             // Registra i listener

@@ -104,7 +104,7 @@ public class TextInput : InputComponentBase<string>
     [Parameter]
     public string? Text { get; set; }
 
-    protected string DisplayValue => Text ?? CurrentValue;
+    protected string DisplayValue => string.IsNullOrEmpty(Text) ? CurrentValue : Text;
 
     /// <summary>
     /// Sets component parameters and handles required wrapper initialization for proper parameter setting.

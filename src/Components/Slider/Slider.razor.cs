@@ -445,9 +445,9 @@ namespace RalvoVio.UI.Components.Slider
             var attrs = new Dictionary<string, object>
             {
                 { "role", "slider" },
-                { "aria-valuenow", DisplayValue },
-                { "aria-valuemin", Min },
-                { "aria-valuemax", Max },
+                { "aria-valuenow", DisplayValue.ToString(CultureInfo.InvariantCulture) },
+                { "aria-valuemin", Min.ToString(CultureInfo.InvariantCulture) },
+                { "aria-valuemax", Max.ToString(CultureInfo.InvariantCulture) },
             };
 
             if (!string.IsNullOrWhiteSpace(Id))
@@ -621,7 +621,7 @@ namespace RalvoVio.UI.Components.Slider
             {
                 foreach (var mark in Marks)
                 {
-                    // Every mark reuses sequence 40 in a loop without keys, so the diff matches
+                    // Every mark reuses sequence 41 in a loop without keys, so the diff matches
                     // marks by position when the list changes.
                     builder.OpenElement(41, "div");
                     builder.AddAttribute(42, "class", "absolute top-full mt-2 -translate-x-1/2");

@@ -75,7 +75,7 @@ public class Textarea : InputComponentBase<string>
     /// <summary>
     /// Gets the current value to display (either Text or CurrentValue).
     /// </summary>
-    protected string? DisplayValue => Text ?? CurrentValue;
+    protected string? DisplayValue => IsDisplayOnly ? Text : CurrentValue;
 
     /// <summary>
     /// Gets the current character count.

@@ -6,8 +6,8 @@ namespace RalvoVio.UI.Components.ToggleButton;
 public partial class ToggleButton
 {
     /// <summary>
-    /// Sequence numbers are fixed per element position; the label branch uses its own range (11 to
-    /// 16) so diffing stays stable when the label appears or disappears.
+    /// Sequence numbers are fixed per element position; the label branch uses its own range (13 to
+    /// 18) so diffing stays stable when the label appears or disappears.
     /// </summary>
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
     {
@@ -37,7 +37,7 @@ public partial class ToggleButton
         __builder.CloseElement(); // button
 
         // Label
-        if (ShowLabel && !string.IsNullOrWhiteSpace(Label) || LabelContent != null)
+        if (ShowLabel && (!string.IsNullOrWhiteSpace(Label) || LabelContent != null))
         {
             // The label is not linked by "for", so it toggles through its own onclick, which goes
             // through the same guard as the button.
