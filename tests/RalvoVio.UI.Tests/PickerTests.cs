@@ -87,6 +87,19 @@ public class PickerTests : LibraryTestContext
     }
 
     [Fact]
+    public void DatePicker_OnlyMaxDateLongAgoListsItsYear()
+    {
+        var cut = Render<DatePicker<DateTime?>>(p => p
+            .Add(x => x.Value, new DateTime(1985, 3, 5))
+            .Add(x => x.MaxDate, new DateTime(1990, 6, 30)));
+
+        cut.Find("input").Click();
+        cut.Find("button.font-semibold").Click();
+
+        Assert.Equal(new[] { "1990" }, cut.FindAll("option").Select(o => o.TextContent));
+    }
+
+    [Fact]
     public void DateTimePicker_BlurWithoutTypingKeepsTimeAndPickKeepsIt()
     {
         DateTime? value = new DateTime(2024, 2, 1, 14, 30, 45);

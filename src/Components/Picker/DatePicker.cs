@@ -488,14 +488,18 @@ public class DatePicker<TValue> : PickerBase<TValue>
             return;
         }
 
-        // For non-nullable TValue, an empty input leaves the stored value unchanged. The text
-        // stays empty until the next sync.
+        // For non-nullable TValue, an empty input leaves the stored value unchanged, and the text
+        // goes back to it.
         if (string.IsNullOrWhiteSpace(_inputText))
         {
             // Input vuoto - imposta null solo se TValue è nullable
             if (typeof(TValue) == typeof(DateTime?))
             {
                 await HandleValueChangeAsync((TValue)(object)null!);
+            }
+            else
+            {
+                SyncInputText();
             }
             return;
         }
@@ -560,13 +564,13 @@ public class DatePicker<TValue> : PickerBase<TValue>
     {
         int currentYear = DateTime.Today.Year;
         // A bound that is set replaces the YearRange window on that side. The other side still
-        // uses today's year plus or minus YearRange.
-        int startYear = MinDate?.Year ?? (currentYear - YearRange);
-        int endYear = MaxDate?.Year ?? (currentYear + YearRange);
+        // uses today's year plus or minus YearRange, but never passes the bound that is set.
+        int startYear = MinDate?.Year ?? Math.Min(currentYear - YearRange, MaxDate?.Year ?? currentYear);
+        int endYear = MaxDate?.Year ?? Math.Max(currentYear + YearRange, MinDate?.Year ?? currentYear);
         
         // The count is endYear - startYear + 1 and must not be negative, or Enumerable.Range
         // throws. For example, today's year 2025 with YearRange 10 and no bounds gives 2015 to
-        // 2035, which is 21 years.
+        // 2035, which is 21 years; MaxDate in 1990 with no MinDate gives just 1990.
         return Enumerable.Range(startYear, endYear - startYear + 1);
     }
 

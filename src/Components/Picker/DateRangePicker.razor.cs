@@ -447,9 +447,10 @@ public class DateRangePicker : RangePickerBase<DateTime>
     {
         var currentYear = DateTime.Today.Year;
         // Each bound falls back independently: with only MinDate set, years run from that year to
-        // today plus YearRange. If MinDate is later than MaxDate the list is empty.
-        var minYear = MinDate?.Year ?? (currentYear - YearRange);
-        var maxYear = MaxDate?.Year ?? (currentYear + YearRange);
+        // today plus YearRange, but never past the bound that is set. If MinDate is later than
+        // MaxDate the list is empty.
+        var minYear = MinDate?.Year ?? Math.Min(currentYear - YearRange, MaxDate?.Year ?? currentYear);
+        var maxYear = MaxDate?.Year ?? Math.Max(currentYear + YearRange, MinDate?.Year ?? currentYear);
 
         for (int year = minYear; year <= maxYear; year++)
         {

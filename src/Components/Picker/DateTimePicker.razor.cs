@@ -448,6 +448,11 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
             {
                 await HandleValueChangeAsync((TValue)(object)null!);
             }
+            else
+            {
+                // A non-nullable value stays, and the text goes back to it.
+                SyncInputText();
+            }
             return;
         }
 
@@ -493,9 +498,9 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
         var currentYear = DateTime.Today.Year;
         // Limits take priority over YearRange. Example: in 2025 with no limits and range 10, the
         // list is 2015..2035. If the year on display lies outside the list, no option is marked
-        // selected.
-        var startYear = MinDateTime?.Year ?? (currentYear - YearRange);
-        var endYear = MaxDateTime?.Year ?? (currentYear + YearRange);
+        // selected. A side without a limit never passes the limit that is set.
+        var startYear = MinDateTime?.Year ?? Math.Min(currentYear - YearRange, MaxDateTime?.Year ?? currentYear);
+        var endYear = MaxDateTime?.Year ?? Math.Max(currentYear + YearRange, MinDateTime?.Year ?? currentYear);
 
         for (int year = startYear; year <= endYear; year++)
         {

@@ -552,9 +552,10 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
     {
         var currentYear = DateTime.Today.Year;
         // A bound on either side overrides the ±YearRange window. For example, MinDateTime in 2020
-        // with no max gives 2020 through the current year plus 10.
-        var minYear = MinDateTime?.Year ?? currentYear - YearRange;
-        var maxYear = MaxDateTime?.Year ?? currentYear + YearRange;
+        // with no max gives 2020 through the current year plus 10; the window never passes the
+        // bound that is set.
+        var minYear = MinDateTime?.Year ?? Math.Min(currentYear - YearRange, MaxDateTime?.Year ?? currentYear);
+        var maxYear = MaxDateTime?.Year ?? Math.Max(currentYear + YearRange, MinDateTime?.Year ?? currentYear);
 
         for (int year = minYear; year <= maxYear; year++)
         {

@@ -395,6 +395,9 @@ public abstract class PickerBase<T> : InputComponentBase<T>, IAsyncDisposable
             var listenerId = await _jsModule.InvokeAsync<string>(
                 "addClickOutsideListener", ContainerRef, _dotNetReference, "OnClickOutside");
             _clickOutsideListenerId = listenerId;
+            // A close that ran during the open's script calls found no id to remove.
+            if (!IsOpen)
+                await RemoveClickOutsideListenerAsync();
         }
         catch (Exception ex)
         {
