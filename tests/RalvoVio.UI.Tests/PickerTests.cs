@@ -87,7 +87,7 @@ public class PickerTests : LibraryTestContext
     }
 
     [Fact]
-    public void DatePicker_OnlyMaxDateLongAgoListsItsYear()
+    public void DatePicker_OnlyMaxDateLongAgoListsYearsUpToIt()
     {
         var cut = Render<DatePicker<DateTime?>>(p => p
             .Add(x => x.Value, new DateTime(1985, 3, 5))
@@ -96,7 +96,7 @@ public class PickerTests : LibraryTestContext
         cut.Find("input").Click();
         cut.Find("button.font-semibold").Click();
 
-        Assert.Equal(new[] { "1990" }, cut.FindAll("option").Select(o => o.TextContent));
+        Assert.Equal(Enumerable.Range(1980, 11).Select(y => y.ToString()), cut.FindAll("option").Select(o => o.TextContent));
     }
 
     [Fact]

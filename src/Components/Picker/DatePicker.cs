@@ -564,13 +564,14 @@ public class DatePicker<TValue> : PickerBase<TValue>
     {
         int currentYear = DateTime.Today.Year;
         // A bound that is set replaces the YearRange window on that side. The other side still
-        // uses today's year plus or minus YearRange, but never passes the bound that is set.
-        int startYear = MinDate?.Year ?? Math.Min(currentYear - YearRange, MaxDate?.Year ?? currentYear);
-        int endYear = MaxDate?.Year ?? Math.Max(currentYear + YearRange, MinDate?.Year ?? currentYear);
+        // uses today's year plus or minus YearRange, or, when that would pass the bound that is set,
+        // YearRange years from the bound.
+        int startYear = MinDate?.Year ?? (MaxDate?.Year < currentYear - YearRange ? MaxDate.Value.Year - YearRange : currentYear - YearRange);
+        int endYear = MaxDate?.Year ?? (MinDate?.Year > currentYear + YearRange ? MinDate.Value.Year + YearRange : currentYear + YearRange);
         
         // The count is endYear - startYear + 1 and must not be negative, or Enumerable.Range
         // throws. For example, today's year 2025 with YearRange 10 and no bounds gives 2015 to
-        // 2035, which is 21 years; MaxDate in 1990 with no MinDate gives just 1990.
+        // 2035, which is 21 years; MaxDate in 1990 with no MinDate gives 1980 to 1990.
         return Enumerable.Range(startYear, endYear - startYear + 1);
     }
 

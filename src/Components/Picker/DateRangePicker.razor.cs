@@ -447,10 +447,10 @@ public class DateRangePicker : RangePickerBase<DateTime>
     {
         var currentYear = DateTime.Today.Year;
         // Each bound falls back independently: with only MinDate set, years run from that year to
-        // today plus YearRange, but never past the bound that is set. If MinDate is later than
-        // MaxDate the list is empty.
-        var minYear = MinDate?.Year ?? Math.Min(currentYear - YearRange, MaxDate?.Year ?? currentYear);
-        var maxYear = MaxDate?.Year ?? Math.Max(currentYear + YearRange, MinDate?.Year ?? currentYear);
+        // today plus YearRange, or YearRange years from the set bound when that window would pass
+        // it. If MinDate is later than MaxDate the list is empty.
+        var minYear = MinDate?.Year ?? (MaxDate?.Year < currentYear - YearRange ? MaxDate.Value.Year - YearRange : currentYear - YearRange);
+        var maxYear = MaxDate?.Year ?? (MinDate?.Year > currentYear + YearRange ? MinDate.Value.Year + YearRange : currentYear + YearRange);
 
         for (int year = minYear; year <= maxYear; year++)
         {

@@ -498,9 +498,10 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
         var currentYear = DateTime.Today.Year;
         // Limits take priority over YearRange. Example: in 2025 with no limits and range 10, the
         // list is 2015..2035. If the year on display lies outside the list, no option is marked
-        // selected. A side without a limit never passes the limit that is set.
-        var startYear = MinDateTime?.Year ?? Math.Min(currentYear - YearRange, MaxDateTime?.Year ?? currentYear);
-        var endYear = MaxDateTime?.Year ?? Math.Max(currentYear + YearRange, MinDateTime?.Year ?? currentYear);
+        // selected. A side without a limit counts YearRange
+        // from the limit that is set when today's window would pass it.
+        var startYear = MinDateTime?.Year ?? (MaxDateTime?.Year < currentYear - YearRange ? MaxDateTime.Value.Year - YearRange : currentYear - YearRange);
+        var endYear = MaxDateTime?.Year ?? (MinDateTime?.Year > currentYear + YearRange ? MinDateTime.Value.Year + YearRange : currentYear + YearRange);
 
         for (int year = startYear; year <= endYear; year++)
         {

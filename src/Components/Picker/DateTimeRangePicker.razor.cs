@@ -552,10 +552,10 @@ public partial class DateTimeRangePicker : RangePickerBase<DateTime>
     {
         var currentYear = DateTime.Today.Year;
         // A bound on either side overrides the ±YearRange window. For example, MinDateTime in 2020
-        // with no max gives 2020 through the current year plus 10; the window never passes the
-        // bound that is set.
-        var minYear = MinDateTime?.Year ?? Math.Min(currentYear - YearRange, MaxDateTime?.Year ?? currentYear);
-        var maxYear = MaxDateTime?.Year ?? Math.Max(currentYear + YearRange, MinDateTime?.Year ?? currentYear);
+        // with no max gives 2020 through the current year plus 10; a window that would pass the
+        // bound that is set counts YearRange from that bound instead.
+        var minYear = MinDateTime?.Year ?? (MaxDateTime?.Year < currentYear - YearRange ? MaxDateTime.Value.Year - YearRange : currentYear - YearRange);
+        var maxYear = MaxDateTime?.Year ?? (MinDateTime?.Year > currentYear + YearRange ? MinDateTime.Value.Year + YearRange : currentYear + YearRange);
 
         for (int year = minYear; year <= maxYear; year++)
         {
