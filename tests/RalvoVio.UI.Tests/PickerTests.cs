@@ -174,6 +174,9 @@ public class PickerTests : LibraryTestContext
         Assert.Equal("Tutto il giorno", time.Find("input").GetAttribute("value"));
         time.Find("input").Click();
         Assert.False(IsOpen(time));
+
+        date.Render(p => p.Add(x => x.Text, ""));
+        Assert.Equal("05/03/2024", date.Find("input").GetAttribute("value"));
     }
 
     [Fact]

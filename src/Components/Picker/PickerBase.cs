@@ -134,12 +134,12 @@ public abstract class PickerBase<T> : InputComponentBase<T>, IAsyncDisposable
     /// </summary>
     protected string DisplayText
     {
-        // Text takes priority even when empty: an empty Text shows blank, yet IsDisplayOnly is
-        // false, so the picker still opens and clears.
+        // Text takes priority only when it is not empty (IsDisplayOnly); an empty Text shows the
+        // bound value, and the picker still opens and clears.
         get
         {
             // Se Text foi fornecido externamente, usa diretamente (DisplayOnly)
-            if (Text is not null)
+            if (!string.IsNullOrEmpty(Text))
                 return Text;
 
             // Caso contrário, obtém do valor atual
