@@ -416,16 +416,18 @@ public partial class Form<TModel> : ComponentBase
             // Stored in a field so the same delegate instance can later be removed with -=.
             _fieldChangedHandler = async (sender, args) =>
             {
+                // Guards OnFormChanged to the first field change only; later edits raise only
+                // OnFieldChanged. The flag is taken before the await, so a change made while the
+                // parent's handler runs is not a first change too.
+                var firstChange = !_formChangedNotified;
+                _formChangedNotified = true;
                 await OnFieldChanged.InvokeAsync(args);
                 
-                // Guards OnFormChanged to the first field change only; later edits raise only
-                // OnFieldChanged.
-                if (!_formChangedNotified)
+                if (firstChange)
                 {
-                    _formChangedNotified = true;
-                    // Passes the context captured when the handler runs, which is the current
-                    // ResolvedEditContext.
-                    await OnFormChanged.InvokeAsync(ResolvedEditContext);
+                    // Passes the context that raised the change, even if a new one was swapped in
+                    // during the await.
+                    await OnFormChanged.InvokeAsync((EditContext)sender!);
                 }
             };
             
