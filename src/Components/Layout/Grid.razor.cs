@@ -137,9 +137,8 @@ public class Grid : RalvoVio.UI.Components.Base.ComponentBase
             attrs["id"] = Id!;
         }
 
-        foreach (var kvp in BuildAriaAttributes())
+        foreach (var (key, value) in BuildAriaAttributes())
         {
-            var (key, value) = kvp;
             // Aria entries are written after id and class, so an entry with the same key replaces
             // the earlier value.
             attrs[key] = value;
