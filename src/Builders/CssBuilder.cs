@@ -47,8 +47,7 @@ public sealed class CssBuilder
 
     public CssBuilder AddClass(Func<string?> valueFactory)
     {
-        var value = valueFactory();
-        AddClass(value);
+        AddClass(valueFactory());
 
         return this;
     }
