@@ -1,4 +1,3 @@
-using System.Reflection.Metadata.Ecma335;
 using RalvoVio.UI.Builders;
 using RalvoVio.UI.Components.Base;
 using CssBuilder = RalvoVio.UI.Builders.CssBuilder;
