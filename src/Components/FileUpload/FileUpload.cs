@@ -71,7 +71,7 @@ namespace RalvoVio.UI.Components.FileUpload
 
         private Dictionary<string, string> _filePreviewUrls = new();
         private bool IsDragging { get; set; }
-        private string _dropZoneId => "dropzone-" + InputId;
+        private string DropZoneId => "dropzone-" + InputId;
         private InputFile? InputFileReference { get; set; }
 
         // JS interop fields
@@ -111,7 +111,7 @@ namespace RalvoVio.UI.Components.FileUpload
             {
                 var isError = !string.IsNullOrWhiteSpace(ErrorMessage);
 
-                var mbr = new CssBuilder()
+                var classBuilder = new CssBuilder()
                     .AddClass("flex flex-col rounded-lg border-2 border-dashed transition-all cursor-pointer relative")
                     .AddClass("p-4")
                     .AddClass("focus:outline-none focus:ring-1 focus:ring-offset-0")
@@ -127,10 +127,10 @@ namespace RalvoVio.UI.Components.FileUpload
                 if (ShowValidationIcon && ShouldShowValidationState)
                 {
                     // Leaves room on the right for the validation icon, which sits at right-3.
-                    mbr.AddClass("pr-14");
+                    classBuilder.AddClass("pr-14");
                 }
 
-                return mbr.Build();
+                return classBuilder.Build();
             }
         }
 
@@ -190,7 +190,7 @@ namespace RalvoVio.UI.Components.FileUpload
                 _dotNetHelper = DotNetObjectReference.Create(this);
                 // The JS side gets the drop-zone id, the input id and a .NET reference, so it can
                 // call OnDragEnter and OnDragLeave.
-                _fileUploadInstance = await _module.InvokeAsync<IJSObjectReference>("initializeFileUpload", _dropZoneId, InputId, _dotNetHelper);
+                _fileUploadInstance = await _module.InvokeAsync<IJSObjectReference>("initializeFileUpload", DropZoneId, InputId, _dotNetHelper);
             }
             catch (Exception ex)
             {
@@ -529,7 +529,7 @@ namespace RalvoVio.UI.Components.FileUpload
             builder.CloseComponent();
 
             builder.OpenElement(15, "div");
-            builder.AddAttribute(16, "id", _dropZoneId);
+            builder.AddAttribute(16, "id", DropZoneId);
             builder.AddAttribute(17, "class", ComputedDropZoneClass);
 
             if (UploadIconContent != null)
