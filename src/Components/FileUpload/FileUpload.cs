@@ -295,7 +295,7 @@ namespace RalvoVio.UI.Components.FileUpload
                 // Valida tipo file
                 if (!string.IsNullOrWhiteSpace(Accept) && !IsFileTypeAccepted(file.ContentType, file.Name))
                 {
-                    fileInfo.ErrorMessage = $"Tipo di file non supportato";
+                    fileInfo.ErrorMessage = "Tipo di file non supportato";
                     newFiles.Add(fileInfo);
                     continue;
                 }
@@ -565,7 +565,7 @@ namespace RalvoVio.UI.Components.FileUpload
                     : "border-primary-600 bg-primary-600 text-white hover:bg-primary-700 active:bg-primary-800 focus:ring-primary-500 dark:bg-primary-600 dark:hover:bg-primary-700 dark:active:bg-primary-800"));
             builder.AddMarkupContent(33, "<svg class=\"h-5 w-5\" fill=\"none\" stroke=\"currentColor\" viewBox=\"0 0 24 24\"><path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M7 16a4 4 0 01-.88-7.903A5 5 0 1115.9 6L16 6a5 5 0 011 9.9M15 13l-3-3m0 0l-3 3m3-3v12\"></path></svg>");
             builder.OpenElement(34, "span");
-            builder.AddContent(35, Multiple ? "Seleziona file" : "Seleziona file");
+            builder.AddContent(35, "Seleziona file");
             builder.CloseElement();
             builder.CloseElement();
 
