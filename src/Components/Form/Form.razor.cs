@@ -355,7 +355,6 @@ public partial class Form<TModel> : ComponentBase
     /// forces a fresh context.
     /// </summary>
     private EditContext? _lastEditContextParam;
-    private EditContext? _attachedEditContext;
 
     /// <summary>
     /// Resolves which EditContext the form uses, keeping the event subscription on exactly one
