@@ -25,7 +25,7 @@ public partial class NumericInput<TValue> : InputComponentBase<TValue>
     /// <summary>
     /// Container element reference
     /// </summary>
-    protected ElementReference _inputRef { get; set; }
+    protected ElementReference ContainerReference { get; set; }
 
     /// <summary>
     /// Visual variant
