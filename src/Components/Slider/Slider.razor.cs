@@ -311,7 +311,7 @@ namespace RalvoVio.UI.Components.Slider
 
                 _cachedInputClass = new CssBuilder()
                     .AddClass("absolute w-full h-full opacity-0 cursor-pointer")
-                    .AddClass("cursor-not-allowed", Disabled == true)
+                    .AddClass("cursor-not-allowed", Disabled)
                     .Build();
 
                 return _cachedInputClass;
@@ -341,7 +341,7 @@ namespace RalvoVio.UI.Components.Slider
                     .AddClass("pointer-events-none")
                     .AddClass(ThumbSizeClasses.GetValueOrDefault(Size))
                     .AddClass(ThumbColorClasses.GetValueOrDefault(Color))
-                    .AddClass("opacity-50 cursor-not-allowed", Disabled == true)
+                    .AddClass("opacity-50 cursor-not-allowed", Disabled)
                     .Build();
 
                 return _cachedThumbClass;
