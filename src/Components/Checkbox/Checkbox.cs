@@ -122,10 +122,10 @@ namespace RalvoVio.UI.Components.Checkbox
                 // "cursor-not-allowed opacity-50".
                 var classBuilder = new CssBuilder()
                     .AddClass("inline-flex items-center gap-2")
-                    .AddClass($"cursor-pointer", !Disabled && !ReadOnly && !IsDisplayOnly)
-                    .AddClass($"cursor-not-allowed opacity-50", Disabled)
-                    .AddClass($"cursor-default", ReadOnly && !Disabled)
-                    .AddClass($"cursor-default", IsDisplayOnly && !Disabled && !ReadOnly)
+                    .AddClass("cursor-pointer", !Disabled && !ReadOnly && !IsDisplayOnly)
+                    .AddClass("cursor-not-allowed opacity-50", Disabled)
+                    .AddClass("cursor-default", ReadOnly && !Disabled)
+                    .AddClass("cursor-default", IsDisplayOnly && !Disabled && !ReadOnly)
                     .AddClass(Width, !string.IsNullOrEmpty(Width));
 
                 // The validation border goes on the container and again on the box in the ReadOnly
@@ -332,7 +332,7 @@ namespace RalvoVio.UI.Components.Checkbox
         {
             get
             {
-                return new Builders.CssBuilder()
+                return new CssBuilder()
                     .AddClass("text-white transition-transform duration-150")
                     .AddClass(CheckmarkSizeClasses.GetValueOrDefault(Size))
                     .Build();
