@@ -71,7 +71,7 @@ namespace RalvoVio.UI.Components.FileUpload
 
         private Dictionary<string, string> _filePreviewUrls = new();
         private bool IsDragging { get; set; }
-        private string _dropZoneId => "dropzone-" + InputId;
+        private string DropZoneId => "dropzone-" + InputId;
         private InputFile? InputFileReference { get; set; }
 
         // JS interop fields
@@ -111,7 +111,7 @@ namespace RalvoVio.UI.Components.FileUpload
             {
                 var isError = !string.IsNullOrWhiteSpace(ErrorMessage);
 
-                var mbr = new CssBuilder()
+                var classBuilder = new CssBuilder()
                     .AddClass("flex flex-col rounded-lg border-2 border-dashed transition-all cursor-pointer relative")
                     .AddClass("p-4")
                     .AddClass("focus:outline-none focus:ring-1 focus:ring-offset-0")
@@ -127,10 +127,10 @@ namespace RalvoVio.UI.Components.FileUpload
                 if (ShowValidationIcon && ShouldShowValidationState)
                 {
                     // Leaves room on the right for the validation icon, which sits at right-3.
-                    mbr.AddClass("pr-14");
+                    classBuilder.AddClass("pr-14");
                 }
 
-                return mbr.Build();
+                return classBuilder.Build();
             }
         }
 
@@ -190,7 +190,7 @@ namespace RalvoVio.UI.Components.FileUpload
                 _dotNetHelper = DotNetObjectReference.Create(this);
                 // The JS side gets the drop-zone id, the input id and a .NET reference, so it can
                 // call OnDragEnter and OnDragLeave.
-                _fileUploadInstance = await _module.InvokeAsync<IJSObjectReference>("initializeFileUpload", _dropZoneId, InputId, _dotNetHelper);
+                _fileUploadInstance = await _module.InvokeAsync<IJSObjectReference>("initializeFileUpload", DropZoneId, InputId, _dotNetHelper);
             }
             catch (Exception ex)
             {
@@ -295,7 +295,7 @@ namespace RalvoVio.UI.Components.FileUpload
                 // Valida tipo file
                 if (!string.IsNullOrWhiteSpace(Accept) && !IsFileTypeAccepted(file.ContentType, file.Name))
                 {
-                    fileInfo.ErrorMessage = $"Tipo di file non supportato";
+                    fileInfo.ErrorMessage = "Tipo di file non supportato";
                     newFiles.Add(fileInfo);
                     continue;
                 }
@@ -529,7 +529,7 @@ namespace RalvoVio.UI.Components.FileUpload
             builder.CloseComponent();
 
             builder.OpenElement(15, "div");
-            builder.AddAttribute(16, "id", _dropZoneId);
+            builder.AddAttribute(16, "id", DropZoneId);
             builder.AddAttribute(17, "class", ComputedDropZoneClass);
 
             if (UploadIconContent != null)
@@ -565,7 +565,7 @@ namespace RalvoVio.UI.Components.FileUpload
                     : "border-primary-600 bg-primary-600 text-white hover:bg-primary-700 active:bg-primary-800 focus:ring-primary-500 dark:bg-primary-600 dark:hover:bg-primary-700 dark:active:bg-primary-800"));
             builder.AddMarkupContent(33, "<svg class=\"h-5 w-5\" fill=\"none\" stroke=\"currentColor\" viewBox=\"0 0 24 24\"><path stroke-linecap=\"round\" stroke-linejoin=\"round\" stroke-width=\"2\" d=\"M7 16a4 4 0 01-.88-7.903A5 5 0 1115.9 6L16 6a5 5 0 011 9.9M15 13l-3-3m0 0l-3 3m3-3v12\"></path></svg>");
             builder.OpenElement(34, "span");
-            builder.AddContent(35, Multiple ? "Seleziona file" : "Seleziona file");
+            builder.AddContent(35, "Seleziona file");
             builder.CloseElement();
             builder.CloseElement();
 
