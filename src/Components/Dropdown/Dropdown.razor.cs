@@ -665,15 +665,13 @@ public partial class Dropdown<T> : InputComponentBase<T>, IAsyncDisposable
             // One reference is reused across every open and is disposed only in DisposeAsync.
             _dotNetReference ??= DotNetObjectReference.Create(this);
 
-            var listenerId = await _jsModule.InvokeAsync<string>(
+            // The id returned by the JS side is the only handle for removing this listener. While
+            // it is null, RemoveClickOutsideListenerAsync skips the call.
+            _clickOutsideListenerId = await _jsModule.InvokeAsync<string>(
                 "addClickOutsideListener",
                 _dropdownRef,
                 _dotNetReference,
                 nameof(OnClickOutside));
-
-            // The id returned by the JS side is the only handle for removing this listener. While
-            // it is null, RemoveClickOutsideListenerAsync skips the call.
-            _clickOutsideListenerId = listenerId;
         }
         catch (Exception ex)
         {
@@ -790,7 +788,7 @@ public partial class Dropdown<T> : InputComponentBase<T>, IAsyncDisposable
     {
         // Controlla se ValueExpression viene passata
         var hasValueExpression = parameters.TryGetValue<Expression<Func<T>>>(nameof(ValueExpression), out _);
-        var hasValueChanged = parameters.TryGetValue<EventCallback<T>>(nameof(ValueChanged), out var userCallback);
+        var hasValueChanged = parameters.TryGetValue<EventCallback<T>>(nameof(ValueChanged), out _);
 
         // When the caller binds no ValueExpression, as in plain action-menu use, the component
         // builds its own pointing at a private wrapper. The base class therefore always receives

@@ -426,10 +426,9 @@ public class DropdownValue<TItem, TValue> : InputComponentBase<TValue>, IAsyncDi
             {
                 // The module is imported lazily on the first open and reused afterwards. If the
                 // import fails, _jsModule stays null and the import is retried on the next open.
-                var module = await JSRuntime.InvokeAsync<IJSObjectReference>(
+                _jsModule = await JSRuntime.InvokeAsync<IJSObjectReference>(
                     "import", 
                     "./_content/RalvoVio.UI/dropdown.js");
-                _jsModule = module;
             }
             
             // Runs on every open, so the position reflects the trigger's current place in the
@@ -538,14 +537,12 @@ public class DropdownValue<TItem, TValue> : InputComponentBase<TValue>, IAsyncDi
             _dotNetReference ??= DotNetObjectReference.Create(this);
             
             // The returned id is the only handle used to remove this listener later.
-            var listenerId = await _jsModule.InvokeAsync<string>(
+            _clickOutsideListenerId = await _jsModule.InvokeAsync<string>(
                 "addClickOutsideListener",
                 _dropdownRef,
                 _dotNetReference,
                 "OnClickOutside"
             );
-            
-            _clickOutsideListenerId = listenerId;
         }
         catch (Exception ex)
         {
