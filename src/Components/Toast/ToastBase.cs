@@ -319,14 +319,13 @@ public class ToastBase : RalvoVio.UI.Components.Base.ComponentBase, IDisposable
         // Progress bar
         if (ShowProgressBar)
         {
-            int updateInterval = ProgressUpdateInterval;
             // Example: 5000 ms / 50 ms = 100 steps, so each tick removes 1%. Integer division
             // means a Duration under 50 gives 0 steps, and the decrement becomes infinity, which
             // empties the bar on the first tick.
-            var totalSteps = Duration / updateInterval;
+            var totalSteps = Duration / ProgressUpdateInterval;
             var decrementPerStep = 100.0 / totalSteps;
 
-            var progressTimer = _progressTimer = new System.Timers.Timer(updateInterval);
+            var progressTimer = _progressTimer = new System.Timers.Timer(ProgressUpdateInterval);
             progressTimer.Elapsed += (_, _) =>
             {
                 _progressPercentage -= decrementPerStep;
