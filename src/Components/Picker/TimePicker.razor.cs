@@ -6,21 +6,10 @@ using RalvoVio.UI.Enums;
 using Microsoft.AspNetCore.Components;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
-using System.Collections;
-using System.ComponentModel;
-using System.ComponentModel.DataAnnotations;
-using System.Linq.Expressions;
 using RalvoVio.UI.Components.Form;
 using RalvoVio.UI.Components.Icon;
-using RalvoVio.UI.Components.Picker;
-using FluentValidation;
-using Microsoft.AspNetCore.Components.Forms;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
-using Microsoft.AspNetCore.Http;
-using Microsoft.Extensions.Primitives;
-using Microsoft.JSInterop;
-
 
 namespace RalvoVio.UI.Components.Picker;
 
