@@ -341,7 +341,7 @@ public abstract class RangePickerBase<TValue> : RalvoVio.UI.Components.Base.Comp
 
         if (IsOpen)
         {
-            await CalculatePopupPositionAsync();
+            await LoadJsModuleAsync();
             await SetupClickOutsideListenerAsync();
             await OnOpen.InvokeAsync();
         }
@@ -360,7 +360,7 @@ public abstract class RangePickerBase<TValue> : RalvoVio.UI.Components.Base.Comp
             return;
 
         IsOpen = true;
-        await CalculatePopupPositionAsync();
+        await LoadJsModuleAsync();
         await SetupClickOutsideListenerAsync();
         await OnOpen.InvokeAsync();
         StateHasChanged();
@@ -370,7 +370,7 @@ public abstract class RangePickerBase<TValue> : RalvoVio.UI.Components.Base.Comp
     /// Only loads the module; no position is computed. A failed import is ignored and leaves
     /// outside-click closing off.
     /// </summary>
-    private async Task CalculatePopupPositionAsync()
+    private async Task LoadJsModuleAsync()
     {
         try
         {
