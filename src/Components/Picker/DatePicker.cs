@@ -511,10 +511,9 @@ public class DatePicker<TValue> : PickerBase<TValue>
             await HandleValueChangeAsync(result);
             
             // Aggiorna il mese visualizzato
-            var dateTimeValue = GetDateTimeValue();
             // Moves the calendar to the month of the value just committed, so reopening the
             // dropdown shows it.
-            DisplayMonth = dateTimeValue ?? DateTime.Today;
+            DisplayMonth = GetDateTimeValue() ?? DateTime.Today;
         }
         else
         {

@@ -84,8 +84,7 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
             Format = Use24HourFormat ? $"{DateFormat} HH:mm" : $"{DateFormat} hh:mm tt";
         }
 
-        var dateValue = GetDateTimeValue();
-        DisplayMonth = dateValue ?? DateTime.Today;
+        DisplayMonth = GetDateTimeValue() ?? DateTime.Today;
         InitializeSelectedDateTime();
         SyncInputText();
     }
@@ -277,15 +276,13 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
 
         if (typeof(TValue) == typeof(DateTime))
         {
-            var typedValue = (TValue)(object)newDateTime;
             // Fire-and-forget: the returned task is discarded, so the selection methods stay
             // synchronous for the click handlers.
-            _ = HandleValueChangeAsync(typedValue);
+            _ = HandleValueChangeAsync((TValue)(object)newDateTime);
         }
         else if (typeof(TValue) == typeof(DateTime?))
         {
-            var typedValue = (TValue)(object)newDateTime;
-            _ = HandleValueChangeAsync(typedValue);
+            _ = HandleValueChangeAsync((TValue)(object)newDateTime);
         }
         // The text follows the new value, as no parent re-render does so for an unbound picker.
         SyncInputText();
@@ -462,8 +459,7 @@ public partial class DateTimePicker<TValue> : PickerBase<TValue>
         {
             await HandleValueChangeAsync(parsed);
             // Re-reads CurrentValue after the change so the calendar follows the committed value.
-            var dateValue = GetDateTimeValue();
-            DisplayMonth = dateValue ?? DateTime.Today;
+            DisplayMonth = GetDateTimeValue() ?? DateTime.Today;
             InitializeSelectedDateTime();
         }
         else
