@@ -463,7 +463,7 @@ public partial class ColorPicker : InputComponentBase<string>
         // ValueChanged is only checked for presence here; when ValueExpression is missing, the
         // supplied callback is wrapped below so the wrapper and Value stay in step before the
         // caller hears of the change.
-        var hasValueChanged = parameters.TryGetValue<EventCallback<string>>(nameof(ValueChanged), out var _);
+        var hasValueChanged = parameters.TryGetValue<EventCallback<string>>(nameof(ValueChanged), out _);
         
         // If ValueExpression is not set, we need to set it up from Value
         if (!hasValueExpression)

@@ -117,7 +117,7 @@ public class TextInput : InputComponentBase<string>
         bool hasValueExpression = parameters.TryGetValue<Expression<Func<string>>>(nameof(ValueExpression), out _);
         // Only whether ValueChanged was passed matters here; after SetParameterProperties the
         // property holds the caller's callback, and that is what gets wrapped.
-        bool hasValueChanged = parameters.TryGetValue<EventCallback<string>>(nameof(ValueChanged), out var originalValueChanged);
+        bool hasValueChanged = parameters.TryGetValue<EventCallback<string>>(nameof(ValueChanged), out _);
 
         // With no ValueExpression, a bound caller (Value plus ValueChanged) and a standalone one
         // both take this branch, because the base input needs an expression to name the field.

@@ -392,9 +392,8 @@ public abstract class PickerBase<T> : InputComponentBase<T>, IAsyncDisposable
                 return;
 
             _dotNetReference ??= DotNetObjectReference.Create(this);
-            var listenerId = await _jsModule.InvokeAsync<string>(
+            _clickOutsideListenerId = await _jsModule.InvokeAsync<string>(
                 "addClickOutsideListener", ContainerRef, _dotNetReference, "OnClickOutside");
-            _clickOutsideListenerId = listenerId;
             // A close that ran during the open's script calls found no id to remove.
             if (!IsOpen)
                 await RemoveClickOutsideListenerAsync();

@@ -484,9 +484,8 @@ public abstract class RangePickerBase<TValue> : RalvoVio.UI.Components.Base.Comp
 
             // One reference is reused for all listeners and disposed only on disposal.
             _dotNetReference ??= DotNetObjectReference.Create(this);
-            var listenerId = await _jsModule.InvokeAsync<string>(
+            _clickOutsideListenerId = await _jsModule.InvokeAsync<string>(
                 "addClickOutsideListener", ContainerRef, _dotNetReference, "OnClickOutside");
-            _clickOutsideListenerId = listenerId;
             // A close that ran during the open's script calls found no id to remove.
             if (!IsOpen)
                 await RemoveClickOutsideListenerAsync();

@@ -245,7 +245,7 @@ public partial class ToggleButton : InputComponentBase<bool>
         // The presence check only looks at whether the parameter was passed; a ValueExpression
         // supplied by the caller (for example via @bind-Value) skips all the wrapping below.
         var hasValueExpression = parameters.TryGetValue<Expression<Func<bool>?>>(nameof(ValueExpression), out _);
-        var hasValueChanged = parameters.TryGetValue<EventCallback<bool>>(nameof(ValueChanged), out var valueChanged);
+        var hasValueChanged = parameters.TryGetValue<EventCallback<bool>>(nameof(ValueChanged), out _);
         // Controllo null esplicito
         var hasChecked = parameters.TryGetValue<bool?>(nameof(Checked), out var checkedValue) && checkedValue.HasValue;
 
